@@ -1,4 +1,5 @@
 using UnityEngine;
+using Selmenex;
 
 [ExecuteInEditMode]
 public class CharlotteLegSegment : MonoBehaviour, IDamageable 

@@ -24,4 +24,6 @@ public static class Constants {
     public static readonly string scenes_VanAnimation = "Intro_Cutscene2";
     public static readonly string scenes_HubReentry = "Facility_Interior_Mecha";
     public static readonly string scenes_SplashScreens = "SplashScreens";
+    // A new slot's skin: a material name under Resources/SelmenexPalettes.
+    public static readonly string selmenexSkinDefault = "Selmenex";
 }

@@ -11,11 +11,11 @@ public class DKTriggeredPlatform : PassengerPlatform
 
     public bool DO_NOT_RECORD;
 
-    public bool moving { get; private set; }
+    public bool moving { get; protected set; }
 
-    private float _speed;
+    protected float _speed;
     private bool _reverse;
-    private int _targetIndex;
+    protected int _targetIndex;
     private Renderer _renderer;
 
     protected int _state;

@@ -1,5 +1,6 @@
 using CreativeSpore.SuperTilemapEditor;
 using UnityEngine;
+using Selmenex;
 
 [RequireComponent(typeof(BoxCollider2D))]
 public class DestructibleTileBounds : MonoBehaviour, IDamageable

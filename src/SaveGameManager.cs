@@ -584,9 +584,9 @@ public class SaveGameManager : MonoBehaviour
 
     /// <summary>
     /// Only queues the save; LateUpdate performs it. A force request stays set until a save uses
-    /// it.
+    /// it. compress and skipScreenShot are unused: there is no compression or screenshot here.
     /// </summary>
-    public void Save(bool forceSave = false)
+    public void Save(bool forceSave = false, bool compress = false, bool skipScreenShot = false)
     {
         _needToSave = true;
         _needOnSave = true;

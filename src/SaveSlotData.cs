@@ -219,7 +219,7 @@ public class SaveSlotData
         bools = new Dictionary<string, bool>();
         strings = new Dictionary<string, string>()
         {
-            {SaveKeys.SelmenexMaterial, Constants.selmenexSkinDefault},
+            {SaveConstants.SelmenexMaterial, Constants.selmenexSkinDefault},
         };
         ints = new Dictionary<string, int>();
         floats = new Dictionary<string, float>();

@@ -11,7 +11,7 @@ namespace Selmenex
 {
     public class BadEndingManager : MonoBehaviour
     {
-        Player controller;
+        Rewired.Player controller;
 
         private void Start()
         {

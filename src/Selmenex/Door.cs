@@ -124,7 +124,7 @@ namespace Selmenex
 			}
 			if (LevelController.instance != null && LevelController.instance.currentLevel != null && LevelController.instance.currentLevel.isHub)
 			{
-				UIManager.ShowHUD(display: false, animate: false);
+				UIManager.ShowHUD(show: false, force: true);
 			}
 			Player.instance.DisableInput();
 			if ((bool)LevelController.instance)
@@ -188,9 +188,9 @@ namespace Selmenex
 				target.onExit.Invoke();
 				if (LevelController.instance.currentLevel.isHub)
 				{
-					UIManager.instance.HUD.ShowChipCounter(target.showChips, animate: false);
-					UIManager.instance.HUD.ShowHealthBar(target.showHealth, animate: false);
-					UIManager.instance.HUD.ShowScrapCounter(target.showScrap, animate: false);
+					UIManager.instance.HUD.ShowChipCounter(target.showChips, force: true);
+					UIManager.instance.HUD.ShowHealthBar(target.showHealth, force: true);
+					UIManager.instance.HUD.ShowScrapCounter(target.showScrap, force: true);
 				}
 			}
 			// Reached only after the exit walk is started, not finished; input is re-enabled later
@@ -219,7 +219,7 @@ namespace Selmenex
 			{
 				// A constant curve with zero time snaps the camera to the new zone so no pan is
 				// seen as the fade starts.
-				TargetCamera.instance.SetCameraZone(new CameraTransitionConfig
+				TargetCamera.instance.SetCameraZone(new CameraTransition
 				{
 					newZone = newCameraZone,
 					transition = AnimationCurve.Constant(0f, 0f, 1f),

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Selmenex.Audio;
 using Selmenex.UI;
 using Selmenex.Utilities;
 using Rewired;
@@ -76,7 +75,7 @@ namespace Selmenex
     private int _mechaHealth = 3;
     private const float _boostMod = 1.33f;
 
-    private Player _controller;
+    private Rewired.Player _controller;
     private int _mechaDamage;
     private IEnumerator _laserRoutine;
     private Renderer[] _mechaRenderers;

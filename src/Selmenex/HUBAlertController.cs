@@ -33,7 +33,7 @@ namespace Selmenex
 
 		private IEnumerator Start()
 		{
-			SaveSlotData activeSlot = global::Selmenex.SaveGameManager.activeSlot;
+			SaveSlotData activeSlot = global::SaveGameManager.activeSlot;
 			if (activeSlot != null)
 			{
 				if ((bool)doc)
@@ -112,7 +112,7 @@ namespace Selmenex
 
 		private void Update()
 		{
-			SaveSlotData activeSlot = global::Selmenex.SaveGameManager.activeSlot;
+			SaveSlotData activeSlot = global::SaveGameManager.activeSlot;
 			if (activeSlot != null)
 			{
 				if ((bool)hospital)

@@ -250,7 +250,7 @@ namespace Selmenex
 		{
 			_availableSongs.Clear();
 			_availableSongs.AddRange(defaultSongs);
-			SaveSlotData activeSlot = global::Selmenex.SaveGameManager.activeSlot;
+			SaveSlotData activeSlot = global::SaveGameManager.activeSlot;
 			if (activeSlot == null || !activeSlot.specialCollectables.TryGetValue(SpecialCollectableType.Disc, out var value))
 			{
 				return;

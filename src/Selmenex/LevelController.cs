@@ -416,9 +416,9 @@ namespace Selmenex {
       }
     }
 
-    public void LevelComplete(bool seamless) {
+    public void LevelComplete(bool seamless = false, bool donePreLoading = false) {
       HandleLevelData();
-      if (!seamless)
+      if (!seamless && !donePreLoading)
         StartCoroutine(LevelFinishSequence());
     }
 

@@ -1913,21 +1913,21 @@ namespace Selmenex
             _forceJump = true;
         }
 
-        public void DisablePhysics(bool waitForGrounded = false)
+        public void DisablePhysics(bool waitForGrounded = false, bool leaveColliderActive = false)
         {
             if (waitForGrounded)
             {
-                StartCoroutine(DisablePhysicsWhenGrounded());
+                StartCoroutine(DisablePhysicsWhenGrounded(leaveColliderActive));
             }
             else
             {
                 rb.velocity = Vector2.zero;
                 rb.isKinematic = true;
-                collider.enabled = false;
+                collider.enabled = leaveColliderActive;
             }
         }
 
-        private IEnumerator DisablePhysicsWhenGrounded()
+        private IEnumerator DisablePhysicsWhenGrounded(bool leaveColliderActive)
         {
             // This waits on the static instance's grounding, not on this object.
             while (!instance.IsGrounded)
@@ -1936,7 +1936,7 @@ namespace Selmenex
             }
             rb.velocity = Vector2.zero;
             rb.isKinematic = true;
-            collider.enabled = false;
+            collider.enabled = leaveColliderActive;
         }
 
         public virtual void EnableSprite()
@@ -2695,7 +2695,7 @@ namespace Selmenex
         }
 
         void Damage(float amount, DamageType damageType);
-        void Die(float delay = 0);
+        void Damage(float amount, DamageType damageType, bool ignoreInvincible);
 
         bool enabled
         {

@@ -441,7 +441,7 @@ namespace Selmenex
             Debug.Log("Setting camera zone to " + newZone);
         }
 
-        public void SetCameraBounds(Bounds newBounds, AnimationCurve transition, float time)
+        public void SetCameraBounds(Bounds newBounds, AnimationCurve transition, float time = 1f)
         {
             _transitionStartPos = transform.position;
             _transitionTime = time;
@@ -459,7 +459,7 @@ namespace Selmenex
             Debug.Log("Setting camera zone (3 params) to " + newBounds);
         }
 
-        public void SetCameraZone(CameraTransitionConfig config)
+        public void SetCameraZone(ICameraTransitionConfig config)
         {
             SetCameraBounds(config.m_newZone.bounds, config.m_transition, config.m_time);
         }

@@ -1,0 +1,7 @@
+public enum DamageType
+{
+    Generic,
+    Electric,
+    Flatten,
+    Lava
+}

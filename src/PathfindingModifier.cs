@@ -1,0 +1,5 @@
+public enum PathfindingModifier
+{
+    Solid,
+    Forbidden
+}

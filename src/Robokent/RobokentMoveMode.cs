@@ -1,0 +1,9 @@
+namespace Robokent
+{
+    public enum RobokentMoveMode
+    {
+        None,
+        Random,
+        Target
+    }
+}

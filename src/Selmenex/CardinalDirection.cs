@@ -1,0 +1,12 @@
+namespace Selmenex
+{
+    public enum CardinalDirection
+    {
+        None,
+        North,
+        East,
+        South,
+        West,
+        invalid = None
+    }
+}

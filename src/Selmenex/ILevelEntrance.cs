@@ -1,0 +1,8 @@
+namespace Selmenex
+{
+    public interface ILevelEntrance
+    {
+        bool isActiveAndEnabled { get; }
+        void PlayerExitOnSceneLoad();
+    }
+}

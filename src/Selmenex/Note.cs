@@ -1,0 +1,12 @@
+namespace Selmenex
+{
+    public enum Note
+    {
+        WholeNote,
+        HalfNote,
+        QuarterNote,
+        EightNote,
+        SixteenthNote,
+        ThirtySecondNote
+    }
+}

@@ -1,0 +1,10 @@
+namespace Selmenex
+{
+    public enum PlayerWeaponType
+    {
+        Default,
+        Burst,
+        Grenade,
+        Rocket
+    }
+}

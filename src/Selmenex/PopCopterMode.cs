@@ -1,0 +1,8 @@
+namespace Selmenex
+{
+    public enum PopCopterMode
+    {
+        ToMaxY,
+        ToPlayerY
+    }
+}

@@ -1,0 +1,8 @@
+namespace Selmenex
+{
+    public enum ProjectileSource
+    {
+        Player,
+        Enemy
+    }
+}

@@ -1,0 +1,11 @@
+namespace Selmenex
+{
+    /// <summary>
+    /// ToString() is a card's save id; none means no card.
+    /// </summary>
+    public enum TradingCardID
+    {
+        none, SELMENEX, HAL, Doug, Doc, MADAM, SARGE, AARONandWENDI, DUKE, ARPA, BaRT, PHILandSOPhI, CRAIG,
+        BLEEM, BOB, HARV, FLIP, CHUCK, BIGGS, CHARLOTTE, GAMMA, HERB, HermanBrent, JamesKent, KENT
+    }
+}

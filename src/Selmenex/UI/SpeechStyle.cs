@@ -1,0 +1,6 @@
+namespace Selmenex.UI
+{
+    public enum SpeechStyle
+    {
+    }
+}

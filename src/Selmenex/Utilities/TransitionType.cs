@@ -1,0 +1,8 @@
+namespace Selmenex.Utilities
+{
+    public enum TransitionType
+    {
+        Fade,
+        Steps
+    }
+}
