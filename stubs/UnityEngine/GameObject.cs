@@ -54,6 +54,7 @@ namespace UnityEngine
                 if (!r.m_Type0.IsAbstract && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
             if (c is Transform t) { ReplaceTransform(t); return t; }
+            Cloner.Fill(c);
             Attach(c);
             if (activeInHierarchy) Engine.Sync(c);
             return c;

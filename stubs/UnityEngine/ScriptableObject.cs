@@ -6,6 +6,7 @@ namespace UnityEngine
         public static T CreateInstance<T>() where T : ScriptableObject
         {
             var o = (T)System.Activator.CreateInstance(typeof(T), true);
+            Cloner.Fill(o);
             Engine.Call(o, "Awake");
             Engine.Call(o, "OnEnable");
             return o;
