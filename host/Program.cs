@@ -5,7 +5,8 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The engine's part: registers what the first scenes hold, loads the first scene, runs frames and prints scene loads
-/// and log lines. Arguments are Rewired actions, pressed one after another once the title screen shows.
+/// and log lines. Arguments are Rewired actions (Submit, Cancel, Delete...; an axis as Vertical+ or Horizontal-), pressed
+/// one after another once the title screen shows; what the menu shows is printed after each.
 /// </summary>
 public static class Program
 {

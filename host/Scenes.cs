@@ -6,16 +6,21 @@ using UnityEngine.Video;
 /// What the scene files would hold (they are not part of the scripts): the objects of each scene the host can build,
 /// with the field values a scene gives them. Tests build their scenes through the same methods.
 /// </summary>
-public static class Scenes
+public static partial class Scenes
 {
     public const string First = "SplashScreens";
 
-    public static readonly string[] BuildOrder = { "SplashScreens", "TitleScreen" };
+    public static readonly string[] BuildOrder = { "SplashScreens", "TitleScreen", "Intro_Cutscene1", "Intro_Cutscene2", "Intro_Tutorial", "Level_1-1" };
 
     public static void Register()
     {
         EngineHost.SetBuildOrder(BuildOrder);
         EngineHost.RegisterScene("SplashScreens", () => SplashScreens());
+        EngineHost.RegisterScene("TitleScreen", () => TitleScreen());
+        EngineHost.RegisterScene("Level_1-1", () => Level("1-1"));
+        EngineHost.RegisterScene("Intro_Cutscene1", () => IntroCutscene1());
+        EngineHost.RegisterScene("Intro_Cutscene2", () => IntroCutscene2());
+        EngineHost.RegisterScene("Intro_Tutorial", () => Level("Tutorial"));
     }
 
     /// <summary>The first scene: the splash component with its two videos and the engine's logo object.</summary>

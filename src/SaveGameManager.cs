@@ -244,7 +244,7 @@ public class SaveGameManager : MonoBehaviour
             return;
         }
 
-        _fileService = new FileService();
+        _fileService = new SteamFileService();
         _fileService.Initialize();
 
         _saveGameFileKey = "SaveFile";

@@ -341,7 +341,7 @@ namespace Selmenex
 				AudioManager.PlayClip(discChangeSound);
 				// Music stays silent for the length of the disc change sound before the new track
 				// starts.
-				yield return new WaitForSeconds(discChangeSound.length);
+				yield return new WaitForSecondsRealtime(discChangeSound.length);
 				MusicManager.Play(value);
 				nowPlayingText.text = "NOW PLAYING:\n" + GetSongName(input);
 			}

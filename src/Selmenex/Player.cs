@@ -109,15 +109,15 @@ namespace Selmenex
         private int _maxJumps;
 
         private float _sideDashInputTimer;
-        private float _sideDashInputTime;
+        private float _sideDashInputTime = 0.25f;
         private float _sideDashDurationTimer;
-        private float _sideDashDurationTime;
+        private float _sideDashDurationTime = 0.4f;
         private int _sideDashDirection;
         private int _sideDashIdleCount;
         private bool _ignoreWallHack;
 
         private bool _rocketBoostCharging;
-        private float _rocketBoostChargeTime;
+        private float _rocketBoostChargeTime = 0.5f;
         private float _rocketBoostChargeTimer;
         private int _rocketBoostIdleCount;
 

@@ -1,9 +1,10 @@
-// Stands in for UnityEngine's CanvasGroup, RectOffset and TextAnchor (values only).
+// Stands in for UnityEngine's CanvasGroup, RectOffset and TextAnchor (values only; alpha is kept in 0..1).
 namespace UnityEngine
 {
     public class CanvasGroup : Behaviour
     {
-        public float alpha { get; set; } = 1f;
+        float m_Alpha = 1f;
+        public float alpha { get => m_Alpha; set => m_Alpha = Mathf.Clamp01(value); }
     }
 
     public class RectOffset

@@ -44,7 +44,7 @@ namespace UnityEngine
             Time.now += Time.sdt;
             var bs = Engine.all.OfType<Behaviour>().ToArray();
             foreach (var b in bs)
-                if (b.live && !b.started && !b.dying)
+                if (b.live && !b.started && !b.dying && !Doomed(b))
                 {
                     b.started = true;
                     if (Engine.Call(b, "Start") is IEnumerator e && b is MonoBehaviour m && m.live) Engine.Start(m, e);
@@ -96,6 +96,14 @@ namespace UnityEngine
         {
             foreach (var b in bs)
                 if (b.live && b.started && !b.dying) Engine.Call(b, message);
+        }
+
+        // An object destroyed (with no delay) before its first frame never gets Start, as in Unity.
+        static bool Doomed(Component c)
+        {
+            for (var t = c.transform; t != null; t = t.parent)
+                if (Engine.destroys.Any(d => d.at <= Time.now && (d.obj == c || d.obj == t.gameObject))) return true;
+            return false;
         }
 
         static List<Object> Due()

@@ -408,6 +408,7 @@ namespace Selmenex.Achievements
 				SaveGameManager.instance.saveFileData.achievements.Add (achievementID);
 				SaveGameManager.instance.saveFileData.dirty = true;
 				SaveGameManager.instance.Save (false);
+				UIManager.ShowAchievement (achievements [achievementID]);
 				
 				return true;
 			}

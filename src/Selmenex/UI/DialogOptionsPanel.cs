@@ -213,7 +213,7 @@ namespace Selmenex.UI
                 selected.onFail.Invoke();
             }
             Reset();
-            UIManager.instance.dialogPanel.Hide();
+            UIManager.instance.dialogPanel.ForceHide();
         }
 
         /// <summary>
