@@ -31,9 +31,9 @@ public class Minimap : MonoBehaviour
 
         // Pixel coordinates are grid coordinates minus the min corner, so the texture starts at
         // 0,0.
-        for (int x = offset.x; x <= tilemap.MaxGridX; x++)
+        for (int x = offset.x; x < tilemap.MaxGridX; x++)
         {
-            for (int y = offset.y; y <= tilemap.MaxGridY; y++)
+            for (int y = offset.y; y < tilemap.MaxGridY; y++)
             {
                 Tile t = tilemap.GetTile(x, y);
                 Vector2Int texPos = new Vector2Int(x - offset.x, y - offset.y);

@@ -14,10 +14,11 @@ namespace CreativeSpore.SuperTilemapEditor
 
         public int MinGridX => _tiles.Count == 0 ? 0 : _tiles.Keys.Min(k => k.Item1);
         public int MinGridY => _tiles.Count == 0 ? 0 : _tiles.Keys.Min(k => k.Item2);
-        public int MaxGridX => _tiles.Count == 0 ? 0 : _tiles.Keys.Max(k => k.Item1);
-        public int MaxGridY => _tiles.Count == 0 ? 0 : _tiles.Keys.Max(k => k.Item2);
-        public int GridWidth => _tiles.Count == 0 ? 0 : MaxGridX - MinGridX + 1;
-        public int GridHeight => _tiles.Count == 0 ? 0 : MaxGridY - MinGridY + 1;
+        // The max corner is one past the last cell, so a width is max - min.
+        public int MaxGridX => _tiles.Count == 0 ? 0 : _tiles.Keys.Max(k => k.Item1) + 1;
+        public int MaxGridY => _tiles.Count == 0 ? 0 : _tiles.Keys.Max(k => k.Item2) + 1;
+        public int GridWidth => MaxGridX - MinGridX;
+        public int GridHeight => MaxGridY - MinGridY;
 
         public Tile GetTile(int gridX, int gridY) { return _tiles.TryGetValue((gridX, gridY), out var t) ? t : null; }
 

@@ -61,23 +61,26 @@ namespace UnityEngine
         }
 
         // Unity's serializer leaves no serialized field of a component null: strings, arrays, lists, events and
-        // [Serializable] classes start empty, as in an object read from a scene.
+        // [Serializable] classes start empty, as in an object read from a scene; a class value set by an initializer is filled too.
         internal static void Fill(object o, int depth = 0)
         {
             for (var t = o.GetType(); t != null && !Core(t) && t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(Flags))
                 {
-                    if (f.IsInitOnly || f.GetValue(o) != null || f.IsDefined(typeof(NonSerializedAttribute), false)
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)
                         || !f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
                     var ft = f.FieldType;
-                    if (ft == typeof(string)) f.SetValue(o, "");
+                    var v = f.GetValue(o);
+                    bool plain = depth < 7 && ft.IsClass && !ft.IsAbstract && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
+                        && ft.IsDefined(typeof(SerializableAttribute), false) && ft.Assembly != typeof(object).Assembly
+                        && ft.GetConstructor(Type.EmptyTypes) != null;
+                    if (v != null) { if (plain) Fill(v, depth + 1); }
+                    else if (ft == typeof(string)) f.SetValue(o, "");
                     else if (ft.IsArray && ft.GetArrayRank() == 1) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(ft));
-                    else if (depth < 7 && ft.IsClass && !ft.IsAbstract && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
-                        && ft.IsDefined(typeof(SerializableAttribute), false) && ft.Assembly != typeof(object).Assembly
-                        && ft.GetConstructor(Type.EmptyTypes) != null)
+                    else if (plain)
                     {
-                        var v = Activator.CreateInstance(ft);
+                        v = Activator.CreateInstance(ft);
                         Fill(v, depth + 1);
                         f.SetValue(o, v);
                     }

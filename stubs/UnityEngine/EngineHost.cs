@@ -33,6 +33,7 @@ namespace UnityEngine
             Application.persistentDataPath = dataPath;
             Application.quit = false;
             Application.targetFrameRate = -1;
+            Physics2D.queriesHitTriggers = true;
         }
 
         public static void Frame(float dt = 1f / 60f)

@@ -212,8 +212,8 @@ namespace Selmenex.UI
 
         public void Hide()
         {
-            // Hiding goes through UIManager with null rather than deactivating here.
-            UIManager.ShowLevelStats(null);
+            // Hiding goes through UIManager rather than deactivating here.
+            UIManager.ShowLevelStats(null, false);
         }
     }
 }

@@ -17,6 +17,7 @@ namespace UnityEngine
         }
     }
 
+    [Serializable]
     public class AnimationCurve
     {
         Keyframe[] m_Keys;

@@ -37,7 +37,7 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         bool m_Playing, m_Paused;
-        float m_Start, m_PausedAt, m_Offset, m_OneShotEnd;
+        float m_Start, m_PausedAt, m_Offset, m_OneShotEnd, m_LooseShotEnd;
 
         public float volume { get; set; } = 1f;
         public AudioClip clip { get; set; }
@@ -55,7 +55,7 @@ namespace UnityEngine
         float Now => m_Paused ? m_PausedAt : Time.unscaledTime;
         float Position => m_Playing ? Now - m_Start : m_Offset;
 
-        public bool isPlaying => !m_Paused && (m_Playing && clip != null && (loop || Position < clip.length) || Time.unscaledTime < m_OneShotEnd);
+        public bool isPlaying => !m_Paused && (m_Playing && clip != null && (loop || Position < clip.length) || Time.unscaledTime < m_OneShotEnd) || Time.unscaledTime < m_LooseShotEnd;
 
         public int timeSamples
         {
@@ -81,7 +81,7 @@ namespace UnityEngine
             m_Offset = 0f;
         }
 
-        public void Stop() { m_Playing = m_Paused = false; m_Offset = m_OneShotEnd = 0f; }
+        public void Stop() { m_Playing = m_Paused = false; m_Offset = m_OneShotEnd = m_LooseShotEnd = 0f; }
 
         public void Pause()
         {
@@ -101,7 +101,9 @@ namespace UnityEngine
 
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
         {
-            if (clip != null) m_OneShotEnd = Math.Max(m_OneShotEnd, Time.unscaledTime + clip.length);
+            // A one-shot started while paused plays at once (MusicManager pauses the music, then plays a jingle on it).
+            if (clip != null && m_Paused) m_LooseShotEnd = Math.Max(m_LooseShotEnd, Time.unscaledTime + clip.length);
+            else if (clip != null) m_OneShotEnd = Math.Max(m_OneShotEnd, Time.unscaledTime + clip.length);
         }
 
         public void GetSpectrumData(float[] samples, int channel, FFTWindow window) { Array.Clear(samples, 0, samples.Length); }

@@ -14,7 +14,10 @@ namespace UnityEngine
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
         public uint renderingLayerMask { get; set; } = 1;
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
+        // Seen by an enabled camera: its bounds overlap that camera's view.
+        public bool isVisible => enabled && gameObject.activeInHierarchy && System.Array.Exists(FindObjectsOfType<Camera>(), c => c.enabled && Seen(c.WorldToViewportPoint(bounds.min), c.WorldToViewportPoint(bounds.max)));
+
+        static bool Seen(Vector3 min, Vector3 max) => min.x <= 1f && max.x >= 0f && min.y <= 1f && max.y >= 0f;
 
         // Reading the material gives this renderer its own copy, as in Unity.
         public Material material

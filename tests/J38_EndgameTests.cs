@@ -1,0 +1,157 @@
+using Selmenex;
+using Selmenex.Achievements;
+using Selmenex.Enemies;
+using Selmenex.Utilities;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using static Stage;
+
+public class J38_EndgameTests : GameTest
+{
+    static SaveSlotData Slot() => SaveGameManager.activeSlot;
+
+    static Enemy FinalForm(Transform level)
+    {
+        var g = Inactive("KentFinalForm", level);
+        g.transform.position = new Vector3(0, 4, 0);
+        g.AddComponent<BoxCollider2D>().size = new Vector2(4, 4);
+        var enemy = g.AddComponent<Enemy>();
+        enemy.health = 3;
+        enemy.manualDestruction = true;
+        var kent = g.AddComponent<KentFinalForm>();
+        kent.targetAnimator = Obj("Hands", g.transform).AddComponent<Animator>();
+        kent.target = Obj("HandTarget", g.transform).transform;
+        kent.explosions = Inactive("Explosions", g.transform).AddComponent<Explosions>();
+        kent.explosions.gameObject.AddComponent<BoxCollider2D>();
+        kent.explosions.time = 2;
+        kent.explosions.amount = 4;
+        kent.explosions.explosion = Inactive("Boom");
+        kent.leftEye = Obj("LeftEye", g.transform).transform;
+        kent.rightEye = Obj("RightEye", g.transform).transform;
+        kent.pupilFollow = Obj("Pupil", kent.leftEye).AddComponent<FollowPlayer>();
+        kent.eyeLasers = new ProjectileStats { team = ProjectileSource.Enemy };
+        kent.puffs = new[] { Inactive("Puff", g.transform).AddComponent<ParticleSystem>() };
+        enemy.onDeath.AddListener(kent.OnDeath);
+        g.SetActive(true);
+        return enemy;
+    }
+
+    [Fact]
+    public void BeatingKentsFinalFormSavesTheWinAndRollsTheCredits()
+    {
+        Enemy kent = null;
+        Enter("5-4", level => kent = FinalForm(level));
+        var slot = Slot();
+        Run(3.5f);
+        for (int i = 0; i < 3; i++) kent.Damage(1, DamageType.Generic);
+        Assert.True(slot.gameBeaten);
+        Assert.Contains(AchievementID.YouWin, SaveGameManager.instance.saveFileData.achievements);
+        Assert.True(Plays(RenderCamera.instance.renderPlane, "WhiteOut"));
+        Run(4.8f);
+        Assert.Equal("Level_5-4", SceneManager.GetActiveScene().name);
+        Run(0.3f);
+        Assert.Equal("EndCredits", SceneManager.GetActiveScene().name);
+        Run(5f);
+        WaitForSave();
+        Assert.Contains("\"gameBeaten\":true", SaveFixture.Read("SaveFileSlot0"));
+    }
+
+    [Fact]
+    public void NewGamePlusKeepsUpgradesRestartsProgressAndGivesEveryAbility()
+    {
+        var player = Enter();
+        var slot = Slot();
+        slot.doubleJumpUpgraded = true;
+        slot.healthModulesInstalled = 2;
+        slot.bools["Burst"] = true;
+        slot.bools["Hub.HasMetEngineer"] = true;
+        slot.gameBeaten = true;
+        slot.levelResults["4-B"] = new LevelResults { id = "4-B" };
+        slot.chipsCollected["1-1"] = new System.Collections.Generic.List<int> { 0, 1, 2 };
+        Obj("TimeMachine").AddComponent<TimeMachine>().StartNewGamePlus();
+        Assert.False(player.enableInput);
+        Assert.True(Plays(RenderCamera.instance.renderPlane, "FadeOut"));
+        Run(1.4f);
+        Assert.Same(slot, SaveGameManager.activeSlot);
+        Run(0.3f);
+        Assert.Equal("Intro_Cutscene2", SceneManager.GetActiveScene().name);
+        var ngp = SaveGameManager.activeSlot;
+        Assert.True(ngp.newGamePlus && ngp.doubleJumpUpgraded && ngp.bools["Burst"]);
+        Assert.Equal(2, ngp.healthModulesInstalled);
+        Assert.False(ngp.gameBeaten);
+        Assert.Empty(ngp.levelResults);
+        Assert.False(ngp.bools.ContainsKey("Hub.HasMetEngineer"));
+        Assert.Contains("\"nGPls\":true", SaveFixture.Read("SaveFileSlot0"));
+
+        TextMeshPro gateText = null;
+        player = Enter("1-1", level =>
+        {
+            var gate = Inactive("NewGamePlusGate", level);
+            gateText = gate.AddComponent<TextMeshPro>();
+            gate.AddComponent<NewGamePlusGate>().text = gateText;
+            gate.SetActive(true);
+        });
+        Assert.True(player.allowDoubleJump && player.allowGroundPound && player.allowSideDash && player.allowRocketBoost);
+        Assert.Equal(20f, player.maxHealth);
+        Assert.True(gateText.gameObject.activeSelf);
+        Assert.Equal("71", gateText.text);
+    }
+
+    [Fact]
+    public void BadEndingFadesInGivesItsAchievementAndWaitsForAButtonToRestart()
+    {
+        EngineHost.RegisterScene("BadEnding", () => { Scenes.Services(); Obj("BadEndingManager").AddComponent<BadEndingManager>(); });
+        SceneManager.LoadScene("BadEnding");
+        Frame(2);
+        SaveGameManager.instance.NewGame(0);
+        Assert.True(Plays(RenderCamera.instance.renderPlane, "FadeOut"));
+        Run(2.1f);
+        Assert.True(Plays(RenderCamera.instance.renderPlane, "FadeIn"));
+        Assert.DoesNotContain(AchievementID.BadEnding, SaveGameManager.instance.saveFileData.achievements);
+        Run(1f);
+        Assert.Contains(AchievementID.BadEnding, SaveGameManager.instance.saveFileData.achievements);
+        Run(5f);
+        Assert.Equal("BadEnding", SceneManager.GetActiveScene().name);
+        Pad.Press("Jump");
+        Run(1.2f);
+        Assert.Equal("SplashScreens", SceneManager.GetActiveScene().name);
+    }
+
+    [Theory]
+    [InlineData("2-BR", false, 20f)]
+    [InlineData("RobotArms", true, 50f)]
+    [InlineData("RobotArms", false, 60f)]
+    public void ReenteringTheHubStartsAtTheReturnPointOfTheLastBeatenStep(string beaten, bool fell, float x)
+    {
+        Scenes.Services();
+        SaveGameManager.instance.NewGame(0);
+        Slot().levelResults[beaten] = new LevelResults { id = beaten };
+        Slot().bools["ReEntryFall"] = fell;
+        EngineHost.RegisterScene("Facility_Interior_Mecha", () => Hub.Scene(null, "HubReentry"));
+        SceneManager.LoadScene("Facility_Interior_Mecha");
+        Run(0.5f);
+        Assert.Equal(x, Player.instance.transform.position.x);
+        Assert.True(Player.instance.enableInput);
+    }
+
+    [Fact]
+    public void TheAscentsTempoRisesWithThePlayersHeight()
+    {
+        var player = Enter("Ascent", level =>
+        {
+            level.GetComponent<Level>().music = MusicTrack.Ascent;
+            var stems = Get<System.Collections.Generic.List<ClipList>>(MusicManager.instance, "_tracks")[(int)MusicTrack.Ascent].clips;
+            for (int i = 1; i < 5; i++) stems.Add(Scenes.Clip("Ascent" + i, 120f));
+            Obj("AscentBPMUpdater", level).AddComponent<AscentBPMUpdater>();
+        });
+        Assert.Equal(130, MusicManager.instance.BPM);
+        player.transform.position = new Vector3(0, 13, 0);
+        Frame();
+        Assert.Equal(170, MusicManager.instance.BPM);
+        player.transform.position = new Vector3(0, 25, 0);
+        Frame();
+        Assert.Equal(210, MusicManager.instance.BPM);
+    }
+}
