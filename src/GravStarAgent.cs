@@ -17,6 +17,7 @@ public class GravStarAgent : MonoBehaviour
 
     private List<GravStarNode> _path;
     private IEnumerator _navRoutine;
+    private int _next;
 
     public bool hasPath => _path != null;
     public bool hasNavRoutine => _navRoutine != null;
@@ -27,8 +28,10 @@ public class GravStarAgent : MonoBehaviour
     /// </summary>
     public void MoveTo(Vector3 target, int mode)
     {
+        // Callers ask again every frame: a route under way goes on from the node it is heading to.
+        GravStarNode start = navigating ? _path[_next] : pathFinder.GetClosestNode(transform.position, CanStand);
         Stop();
-        _path = pathFinder.FindPath(pathFinder.GetClosestNode(transform.position, CanStand), pathFinder.GetClosestNode(target, CanStand), Links);
+        _path = pathFinder.FindPath(start, pathFinder.GetClosestNode(target, CanStand), Links);
         if (_path != null)
         {
             _navRoutine = Navigate();
@@ -59,10 +62,10 @@ public class GravStarAgent : MonoBehaviour
     private IEnumerator Navigate()
     {
         navigating = true;
-        for (int i = 0; i < _path.Count; i++)
+        for (_next = 0; _next < _path.Count; _next++)
         {
-            Vector2 from = transform.position, to = _path[i].position;
-            doNotInterupt = i > 0 && _path[i - 1].y != _path[i].y;
+            Vector2 from = transform.position, to = _path[_next].position;
+            doNotInterupt = _next > 0 && _path[_next - 1].y != _path[_next].y;
             Vector2 corner = to.y > from.y ? new Vector2(from.x, to.y) : new Vector2(to.x, from.y);
             foreach (Vector2 point in new[] { corner, to })
             {

@@ -156,4 +156,32 @@ public class J11_MovementTests : GameTest
         Press("Pause");
         Assert.True(UIManager.instance.pauseMenu.Showing);
     }
+
+    [Fact]
+    public void TouchedWallStopsMotionAwayFromItUnderInputButNotADashBouncingOffIt()
+    {
+        var p = Enter(s => s.allowSideDash = true);
+        Mechanics.Box("Wall", null, 0.5f, 1, 0.5f, 2, false);
+        Pad.SetAxis("Horizontal", -1);
+        p.rb.velocity = new Vector2(3, 0);
+        Frame();
+        Assert.Equal(2.5f, V.x, 3);
+        Pad.SetAxis("Horizontal", 1);
+        p.rb.velocity = new Vector2(-3, 0);
+        Frame();
+        Assert.Equal(0f, V.x);
+
+        Pad.SetAxis("Horizontal", 0);
+        Frame();
+        Tap("Horizontal", 1);
+        Pad.SetAxis("Horizontal", 1);
+        Frame();
+        Assert.True(p.sideDashing);
+        for (int i = 0; i < 3; i++, Frame()) p.rb.velocity = Vector2.zero;
+        Assert.False(p.sideDashing);
+        Assert.Equal(-6f, V.x);
+        Assert.True(V.y > 0);
+        Frame(2);
+        Assert.Equal(-5f, V.x, 3);
+    }
 }

@@ -191,4 +191,32 @@ public class J15_DialogueTests : GameTest
         Assert.Null(PlayerTrigger.active);
         Assert.False(Player.instance.ActiveInteractable);
     }
+
+    [Fact]
+    public void CompanionWalksToThePlayerAndJumpsUpTheStepTheyStandOn()
+    {
+        Collider2D step = null;
+        GameObject buddy = null;
+        InLevel.Start("1-1", r =>
+        {
+            var finder = Scenes.Child("PathFinder", r).AddComponent<BasePathFinder>();
+            finder.transform.position = new Vector3(0, 2.75f);
+            finder.size = new Vector2(12, 6);
+            finder.collisionMask = LayerMask.GetMask("Default", "Static");
+            step = Mechanics.Box("Step", r, 3, 0.5f, 4, 1, false).GetComponent<Collider2D>();
+            buddy = Scenes.Child("FollowSelmenex", r);
+            buddy.transform.position = new Vector3(-3, 0.125f);
+            buddy.AddComponent<SpriteRenderer>();
+            buddy.AddComponent<GravStarAgent>().pathFinder = finder;
+            buddy.AddComponent<FollowSelmenex>();
+        });
+        Player.instance.transform.position = new Vector3(3, 1);
+        for (int i = 0; i < 240; i++)
+        {
+            Frame();
+            Assert.False(step.OverlapPoint(buddy.transform.position));
+        }
+        Assert.Equal(1.125f, buddy.transform.position.y, 3);
+        Assert.InRange(buddy.transform.position.x, 1, 3);
+    }
 }

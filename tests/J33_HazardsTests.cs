@@ -134,6 +134,37 @@ public class J33_HazardsTests : GameTest
     }
 
     [Fact]
+    public void MiniChaserFlysOverAWallAroundAForbiddenGapAndReachesThePlayer()
+    {
+        var player = Mechanics.Enter();
+        var finder = Obj("PathFinder").AddComponent<BasePathFinder>();
+        finder.transform.position = new Vector3(0, 3);
+        finder.size = new Vector2(10, 6);
+        finder.collisionMask = LayerMask.GetMask("Default", "Static");
+        var wall = Mechanics.Box("Wall", null, -2, 2.5f, 0.5f, 3, false).GetComponent<Collider2D>();
+        var gap = Hazard<PathForbidden>("Gap", -2, 0.5f).GetComponent<Collider2D>();
+        var chaser = Inactive("MiniChaser");
+        chaser.transform.position = new Vector3(-4, 2);
+        chaser.AddComponent<GridStarAgent>().pathFinder = finder;
+        chaser.AddComponent<MiniChaser>();
+        chaser.SetActive(true);
+        player.transform.position = new Vector3(-4, 0);
+        Frame();
+        player.transform.position = Vector3.zero;
+        float top = 0, closest = 99;
+        for (int i = 0; i < 240; i++)
+        {
+            Frame();
+            Vector2 at = chaser.transform.position;
+            Assert.False(wall.OverlapPoint(at) || gap.OverlapPoint(at));
+            top = Mathf.Max(top, at.y);
+            closest = Mathf.Min(closest, Vector2.Distance(at, player.transform.position));
+        }
+        Assert.True(top > 4);
+        Assert.True(closest < 0.5f);
+    }
+
+    [Fact]
     public void ThrownToolBouncesLowerOnEachLandingAndIsGoneAfterItsLimit()
     {
         Mechanics.Enter();

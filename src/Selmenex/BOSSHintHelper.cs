@@ -38,7 +38,7 @@ namespace Selmenex
 			for (int i=0; i<hints.Length; i++)
 			{
 				// A hint counts as used once its collectible is in the active save slot.
-				if (!SaveGameManager.activeSlot.specialCollectables[hints[i].collectibleType].Contains(hints[i].collectibleID))
+				if (!(SaveGameManager.activeSlot.specialCollectables.TryGetValue(hints[i].collectibleType, out var found) && found.Contains(hints[i].collectibleID)))
 				{
 					unusedHints.Add(hints[i]);
 				}

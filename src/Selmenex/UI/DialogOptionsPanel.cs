@@ -179,6 +179,9 @@ namespace Selmenex.UI
         {
 
             DialogOption selected = _options[_selectedIndex];
+            // Hidden before the option runs, so a dialog the option opens stays up.
+            Reset();
+            UIManager.instance.dialogPanel.ForceHide();
             if (selected.locked)
             {
                 selected.onLocked.Invoke();
@@ -212,8 +215,6 @@ namespace Selmenex.UI
             {
                 selected.onFail.Invoke();
             }
-            Reset();
-            UIManager.instance.dialogPanel.ForceHide();
         }
 
         /// <summary>
