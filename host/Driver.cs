@@ -4,6 +4,7 @@ using Rewired;
 using Selmenex.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.Video;
 using Object = UnityEngine.Object;
 
 /// <summary>
@@ -17,7 +18,15 @@ public static class Driver
     public static void Play(string[] actions)
     {
         var waited = 0f;
-        while (!TitleShowing() && waited < Limit) { EngineHost.Frame(); waited += 1f / 60f; }
+        var shown = new System.Collections.Generic.HashSet<VideoPlayer>();
+        while (!TitleShowing() && waited < Limit)
+        {
+            EngineHost.Frame();
+            waited += 1f / 60f;
+            // The engine shows a playing video: say so once for each.
+            foreach (var video in Object.FindObjectsOfType<VideoPlayer>())
+                if (video.isPlaying && shown.Add(video)) Console.WriteLine("[Video] " + video.name + " plays");
+        }
         EngineHost.Run(3.5f);
         Console.WriteLine("[Menu] " + Describe());
         if (actions.Length == 0) return;
