@@ -93,6 +93,8 @@ public abstract class GameTest : IDisposable
     protected static void WaitForSave()
     {
         var s = SaveGameManager.instance;
-        for (int i = 0; i < 500 && s && s.saving; i++) Thread.Sleep(10);
+        if (!s) return;
+        Thread.Sleep(20); // a save thread started this frame may not have begun yet
+        for (int i = 0; i < 500 && s.saving; i++) Thread.Sleep(10);
     }
 }

@@ -1,9 +1,12 @@
 using Selmenex;
 using Selmenex.Achievements;
 using Selmenex.Enemies;
+using Selmenex.UI;
 using Selmenex.Utilities;
+using System.Reflection;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using Xunit;
 using static Stage;
@@ -153,5 +156,60 @@ public class J38_EndgameTests : GameTest
         player.transform.position = new Vector3(0, 25, 0);
         Frame();
         Assert.Equal(210, MusicManager.instance.BPM);
+    }
+
+    static BuddyBotScanner BuddyBotLab(out TagEventTrigger zone)
+    {
+        BuddyBotScanner scanner = null;
+        TagEventTrigger t = null;
+        Enter(content: level =>
+        {
+            // The bot: the player prefab with FakeSELMENEX in Player's place.
+            var p = Scenes.LevelPlayer(Inactive("Prefabs", level).transform);
+            var bot = p.gameObject.AddComponent<FakeSELMENEX>();
+            foreach (var f in typeof(Player).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) f.SetValue(bot, f.GetValue(p));
+            Object.DestroyImmediate(p);
+            bot.fakeSprite = Obj("Fake", bot.transform).AddComponent<SpriteRenderer>();
+            bot.playerSprites = new Sprite[0];
+            Hub.At<Animator>(level, "Printer", -3).gameObject.AddComponent<BuddyBotPrinter>().buddyBot = bot;
+            var s = Hub.At<Animator>(level, "Scanner", 2).gameObject;
+            s.AddComponent<SetSaveData>();
+            scanner = s.AddComponent<BuddyBotScanner>();
+            t = Mechanics.Box("Trigger", s.transform, 2, 0).AddComponent<TagEventTrigger>();
+            t.onEnter = new UnityEvent();
+            t.onEnter.AddListener(scanner.Scan);
+        });
+        zone = t;
+        return scanner;
+    }
+
+    [Fact]
+    public void SteppingOnTheBuddyBotScannerScansThePlayerPrintsTheBotAndRemembersIt()
+    {
+        var scanner = BuddyBotLab(out var zone);
+        var player = Player.instance;
+        var printer = scanner.printer.GetComponent<Animator>();
+        InLevel.Touch(zone);
+        Run(4f);
+        Assert.False(player.enableInput || player.enabled || printer.GetBool("Print"));
+        Assert.Equal(2f, player.transform.position.x, 2);
+        Assert.True(scanner.GetComponent<Animator>().GetBool("Scan") && UIManager.instance.letterboxVisible);
+        Run(5.3f);
+        Assert.True(printer.GetBool("Print") && scanner.printer.buddyBot.gameObject.activeSelf && !player.enableInput);
+        Run(0.5f);
+        Assert.True(player.enabled && player.enableInput && !UIManager.instance.letterboxVisible);
+        Assert.True(SaveGameManager.GetBool("ShouldSkipBuddyBot"));
+    }
+
+    [Fact]
+    public void SkippingTheBuddyBotScanPrintsTheBotAndDisarmsTheScanner()
+    {
+        var scanner = BuddyBotLab(out var zone);
+        scanner.SkipScanning();
+        Assert.Equal(new Vector3(2, 0.22f, 0), Player.instance.transform.position);
+        InLevel.Touch(zone);
+        Run(3f);
+        Assert.True(scanner.printer.buddyBot.gameObject.activeSelf && Player.instance.enableInput);
+        Assert.False(UIManager.instance.letterboxVisible || scanner.GetComponent<Animator>().GetBool("Scan"));
     }
 }

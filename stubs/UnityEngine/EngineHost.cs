@@ -84,7 +84,7 @@ namespace UnityEngine
             if (!target || !target.activeInHierarchy) return;
             foreach (var c in target.components.ToArray())
             {
-                var m = c is Behaviour b && b.isActiveAndEnabled && !c.dying ? Engine.Find(c.GetType(), message, true) : null;
+                var m = c is MonoBehaviour && !c.dying ? Engine.Find(c.GetType(), message, true) : null; // disabled behaviours get physics messages too, as in Unity
                 if (m != null) Engine.Invoke(m, c, arg);
             }
         }
