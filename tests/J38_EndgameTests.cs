@@ -212,4 +212,47 @@ public class J38_EndgameTests : GameTest
         Assert.True(scanner.printer.buddyBot.gameObject.activeSelf && Player.instance.enableInput);
         Assert.False(UIManager.instance.letterboxVisible || scanner.GetComponent<Animator>().GetBool("Scan"));
     }
+
+    [Fact]
+    public void JumpingAtTheChaseEndFliesTheArcInSlowMotionAndReentersTheHub()
+    {
+        Scenes.Services();
+        SaveGameManager.instance.NewGame(0);
+        MechaKentPostController c = null;
+        EngineHost.RegisterScene("Facility_Interior_Mecha", () => { });
+        EngineHost.RegisterScene("MechaKent_ChaseEnd", () =>
+        {
+            // Built before the player, so its Update runs first, as a scene may order them.
+            c = Inactive("Chase").AddComponent<MechaKentPostController>();
+            var level = Scenes.Level("MechaKent_ChaseEnd", root => root.GetComponent<Level>().noIntro = true).transform;
+            c.mechaKent = Hub.At<Animator>(level, "MechaKent", -6);
+            c.selmenex = Player.instance;
+            c.foreGroundTrees = c.foreGroundTrees2 = c.midTrees = c.backTrees = c.ground = Hub.Spot(level, "Trees", 0);
+            (c.selmenexDest, c.bigJumpStart, c.bigJumpEnd, c.van) = (Hub.Spot(level, "Dest", 1), Hub.Spot(level, "P0", 3), Hub.Spot(level, "P3", 8), Hub.Spot(level, "Van", 9));
+            c.bigJumpTrigger = Hub.At<PlayerTrigger>(level, "JumpZone", 1);
+            c.boom = c.brake = Scenes.Clip("boom", 1);
+            c.hermanPanic = Scripted("HermanPanic", Wait(0.5f));
+            c.gameObject.SetActive(true);
+        });
+        SceneManager.LoadScene("MechaKent_ChaseEnd");
+        Run(3f);
+        var p = Player.instance;
+        Assert.True(p.enableInput && p.IsGrounded);
+        Assert.Equal(1f, p.transform.position.x, 2);
+        EngineHost.Send(c.bigJumpTrigger.gameObject, "OnTriggerStay2D", p.collider);
+        Press("Jump");
+        Assert.Equal(0.75f, Time.timeScale);
+        var at = p.transform.position;
+        // At 240 fps no frame steps over the 0.005-wide phase window.
+        for (int i = 0; i < 2000 && Time.timeScale == 0.75f; i++) { at = p.transform.position; EngineHost.Frame(1f / 240); }
+        Assert.Equal(3f, at.x, 2);
+        EngineHost.Run(1f, 1f / 240);
+        Assert.True(Time.timeScale <= 0.25f && p.transform.position.y > 0.3f && p.transform.position.x > 3);
+        for (int i = 0; i < 3000 && Time.timeScale > 0; i++) EngineHost.Frame(1f / 240);
+        Assert.True(Vector3.Distance(new Vector3(8, 0, 0), p.transform.position) < 0.01f);
+        Run(1.1f);
+        Assert.Equal("Facility_Interior_Mecha", SceneManager.GetActiveScene().name);
+        WaitForSave();
+        Assert.Contains("MechaKent_ChaseEnd", SaveFixture.Read("SaveFileSlot0"));
+    }
 }
