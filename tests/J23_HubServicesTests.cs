@@ -43,6 +43,7 @@ public class J23_HubServicesTests : GameTest
         var doc = DocScene(s => { s.scrapCollected = 100; Bp2(s); });
         void Again() { Press("Submit"); Run(1f); Talk(doc); }
         Talk(doc);
+        Assert.Equal(new[] { "<color=#777777ff>Tech Unit Locator (200 Scrap)</color>", "<color=#777777ff>Reinforced Chassis (300 Scrap)</color>" }, Options().Skip(1).Take(2));
         Choose(0);
         Assert.Equal("THERE YOU GO! 2 SHINY NEW HEALTH MODULES!", Said());
         Assert.Equal(20, Player.instance.maxHealth);
@@ -140,6 +141,24 @@ public class J23_HubServicesTests : GameTest
         Assert.False(alerts.duke.needAlert);
         Assert.Equal(Color.clear, alerts.robobar.material.GetColor("_OutlineColor"));
         Assert.Equal(1, InLevel.Saved().lastDiscCountAtBar);
+    }
+
+    [Fact]
+    public void TheHospitalLightsUpForANewBlueprintUntilDocIsVisited()
+    {
+        HUBAlertController alerts = null;
+        InLevel.Start("Hub", r =>
+        {
+            alerts = At<HUBAlertController>(r, "Alerts", 0);
+            (alerts.hospital, alerts.doc) = (At<SpriteRenderer>(r, "Hospital", 0), Npc<NPC>(r, "Doc", 3));
+        }, s => { Has(s, SpecialCollectableType.Blueprint, 3); s.lastBlueprintCountAtHospital = 2; });
+        Run(1f);
+        Assert.True(alerts.doc.needAlert);
+        Assert.NotEqual(Color.clear, alerts.hospital.material.GetColor("_OutlineColor"));
+        Talk(alerts.doc);
+        Assert.False(alerts.doc.needAlert);
+        Assert.Equal(Color.clear, alerts.hospital.material.GetColor("_OutlineColor"));
+        Assert.Equal(3, InLevel.Saved().lastBlueprintCountAtHospital);
     }
 
     [Fact]

@@ -124,5 +124,7 @@ public class J24_MusicTests : GameTest
         Assert.InRange(Sources[0].timeSamples, 1950, 2050);
         MusicManager.Play(MusicTrack.Ascent);
         Assert.Equal("Ascent 2", Sources[0].clip.name);
+        MusicManager.UpdateBPM(155);
+        Assert.Equal(("Ascent 1", 150.0), (Sources[0].clip.name, MusicManager.instance.BPM));
     }
 }

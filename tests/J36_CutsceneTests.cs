@@ -115,4 +115,22 @@ public class J36_CutsceneTests : GameTest
         Assert.Equal(1f, Time.timeScale);
         Assert.False(CutsceneController.instance.showing);
     }
+
+    [Fact]
+    public void AnNpcLineWithAnAutoDismissTimeClosesByItselfWhileTimeIsStopped()
+    {
+        var player = Enter();
+        var g = Inactive("Doc");
+        var npc = g.AddComponent<NPC>();
+        g.SetActive(true);
+        var ran = false;
+        var speak = new ScriptedEvent { type = ScriptedEventType.NPC, npcInfo = { target = npc, autoDismissTime = 1f, dialogue = new[] { new DialogConfig { text = "Go!" } } } };
+        Scripted("Rush", speak, Do(() => ran = true)).Play();
+        Run(1f);
+        Assert.True(UIManager.instance.dialogPanel.showing);
+        Run(3f);
+        Assert.False(UIManager.instance.dialogPanel.showing);
+        Assert.True(ran);
+        Assert.True(player.enableInput);
+    }
 }

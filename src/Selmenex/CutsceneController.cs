@@ -223,10 +223,10 @@ namespace Selmenex
                                 yield return null;
 
                                 // The auto-dismiss countdown starts only after the text has fully
-                                // shown; with time scale 0 and Time.deltaTime it does not tick.
+                                // shown, in real time as the cutscene may hold time still.
                                 if (UIManager.instance.dialogPanel.IsFinished && speechTimer > 0.0f)
                                 {
-                                    speechTimer -= Time.deltaTime;
+                                    speechTimer -= Time.unscaledDeltaTime;
 
                                     if (speechTimer <= 0.0f)
                                     {

@@ -227,9 +227,7 @@ namespace Selmenex
                     var activeSlot = SaveGameManager.activeSlot;
                     opt1.text = "Install (" + cost + " Scrap)";
                     string text = name + " (" + cost + " Scrap)";
-                    // Compares option.cost, not the cost parameter. Only opt1.cost is assigned
-                    // here, so the menu entry's own cost decides whether it is tinted.
-                    if(option.cost > activeSlot.scrapCollected)
+                    if(cost > activeSlot.scrapCollected)
                     {
                         option.text = gColor + text + colorClose;
                     } else

@@ -118,9 +118,7 @@ namespace Selmenex
 				if ((bool)hospital)
 				{
 					int blueprintsAvailable = activeSlot.blueprintsAvailable;
-					// Unlike the other buildings, blueprints flash when the count has dropped
-					// below the stored hospital value, not risen above it.
-					if (activeSlot.healthModulesAvailable > 0 || (blueprintsAvailable > 0 && blueprintsAvailable < activeSlot.lastBlueprintCountAtHospital))
+					if (activeSlot.healthModulesAvailable > 0 || (blueprintsAvailable > 0 && blueprintsAvailable > activeSlot.lastBlueprintCountAtHospital))
 					{
 						// Outline alpha pulses between 0 and 1 with a period of 1/freq seconds: at
 						// freq 0.5 that is a 2 second cycle.

@@ -409,8 +409,8 @@ namespace Selmenex
                 BPMs.Add(Mathf.Lerp(loBPM, hiBPM, i / (clips.Length - 1f)));
             }
             // Picks a clip from the requested BPM, using newBPM itself, so 0 points at the first
-            // clip. For example 170 with 5 clips gives 0.5 × 5 = 2.5, which rounds to 2.
-            int currClip = Mathf.Clamp(Mathf.RoundToInt((((float)newBPM - loBPM) / (hiBPM - loBPM)) * clips.Length), 0, clips.Length - 1);
+            // clip. For example 170 with 5 clips gives 0.5 × 4 = 2.
+            int currClip = Mathf.Clamp(Mathf.RoundToInt((((float)newBPM - loBPM) / (hiBPM - loBPM)) * (clips.Length - 1)), 0, clips.Length - 1);
             instance._temporaryBPM = BPMs[currClip];
             if (source.clip != clips[currClip])
             {
