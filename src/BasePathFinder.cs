@@ -78,10 +78,13 @@ public class BasePathFinder : MonoBehaviour
         Dictionary<GravStarNode, GravStarNode> cameFrom = new Dictionary<GravStarNode, GravStarNode>();
         Dictionary<GravStarNode, float> cost = new Dictionary<GravStarNode, float> { [start] = 0f };
         HashSet<GravStarNode> closed = new HashSet<GravStarNode>();
-        PriorityQueue<GravStarNode, float> open = new PriorityQueue<GravStarNode, float>();
-        open.Enqueue(start, 0f);
-        while (open.TryDequeue(out GravStarNode node, out _))
+        // The open set ordered by estimate, then by order of entry.
+        SortedSet<(float, int, GravStarNode)> open = new SortedSet<(float, int, GravStarNode)> { (0f, 0, start) };
+        int entered = 0;
+        while (open.Count > 0)
         {
+            GravStarNode node = open.Min.Item3;
+            open.Remove(open.Min);
             if (node == goal)
             {
                 List<GravStarNode> path = new List<GravStarNode> { goal };
@@ -105,7 +108,7 @@ public class BasePathFinder : MonoBehaviour
                 }
                 cost[next] = nextCost;
                 cameFrom[next] = node;
-                open.Enqueue(next, nextCost + Vector2.Distance(next.position, goal.position));
+                open.Add((nextCost + Vector2.Distance(next.position, goal.position), ++entered, next));
             }
         }
         return null;
@@ -132,7 +135,7 @@ public class BasePathFinder : MonoBehaviour
                 solid[x, y] = modifier == PathfindingModifier.Solid;
                 if (modifier == null)
                 {
-                    _nodes[x, y] = new GravStarNode { position = position, x = x, y = y, standing = y > 0 && solid[x, y - 1] };
+                    _nodes[x, y] = new GravStarNode { position = position, x = x, y = y, standing = y > 0 ? solid[x, y - 1] : CellModifier(position - new Vector2(0f, cellSize), sensitives) == PathfindingModifier.Solid };
                 }
             }
             for (int y = height - 1; y >= 0; y--)

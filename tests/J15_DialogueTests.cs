@@ -192,24 +192,30 @@ public class J15_DialogueTests : GameTest
         Assert.False(Player.instance.ActiveInteractable);
     }
 
-    [Fact]
-    public void CompanionWalksToThePlayerAndJumpsUpTheStepTheyStandOn()
+    static GameObject Companion(float finderY, System.Action<Transform> content = null)
     {
-        Collider2D step = null;
         GameObject buddy = null;
         InLevel.Start("1-1", r =>
         {
             var finder = Scenes.Child("PathFinder", r).AddComponent<BasePathFinder>();
-            finder.transform.position = new Vector3(0, 2.75f);
+            finder.transform.position = new Vector3(0, finderY);
             finder.size = new Vector2(12, 6);
             finder.collisionMask = LayerMask.GetMask("Default", "Static");
-            step = Mechanics.Box("Step", r, 3, 0.5f, 4, 1, false).GetComponent<Collider2D>();
+            content?.Invoke(r);
             buddy = Scenes.Child("FollowSelmenex", r);
             buddy.transform.position = new Vector3(-3, 0.125f);
             buddy.AddComponent<SpriteRenderer>();
             buddy.AddComponent<GravStarAgent>().pathFinder = finder;
             buddy.AddComponent<FollowSelmenex>();
         });
+        return buddy;
+    }
+
+    [Fact]
+    public void CompanionWalksToThePlayerAndJumpsUpTheStepTheyStandOn()
+    {
+        Collider2D step = null;
+        var buddy = Companion(2.75f, r => step = Mechanics.Box("Step", r, 3, 0.5f, 4, 1, false).GetComponent<Collider2D>());
         Player.instance.transform.position = new Vector3(3, 1);
         for (int i = 0; i < 240; i++)
         {
@@ -217,6 +223,19 @@ public class J15_DialogueTests : GameTest
             Assert.False(step.OverlapPoint(buddy.transform.position));
         }
         Assert.Equal(1.125f, buddy.transform.position.y, 3);
+        Assert.InRange(buddy.transform.position.x, 1, 3);
+    }
+
+    [Fact]
+    public void CompanionWalksOnAFloorJustBelowThePathFindersArea()
+    {
+        var buddy = Companion(3f);
+        Player.instance.transform.position = new Vector3(3, 0);
+        for (int i = 0; i < 240; i++)
+        {
+            Frame();
+            Assert.Equal(0.125f, buddy.transform.position.y, 3);
+        }
         Assert.InRange(buddy.transform.position.x, 1, 3);
     }
 }
