@@ -36,9 +36,10 @@ public static class Driver
             Press(action);
             EngineHost.Run(Settle);
             Console.WriteLine("[Press] " + action + " -> " + Describe());
+            if (EngineHost.HasQuit) return;
         }
         // Lets what the last press started play out (cutscenes, loads) until no scene has loaded for a while.
-        for (float quiet = 0; quiet < Quiet; quiet += 1f)
+        for (float quiet = 0; quiet < Quiet && !EngineHost.HasQuit; quiet += 1f)
         {
             EngineHost.Run(1f);
             if (SceneManager.GetActiveScene().name != scene) { scene = SceneManager.GetActiveScene().name; quiet = 0; }
@@ -70,6 +71,7 @@ public static class Driver
     /// <summary>What the screen shows: the open menu with its selected option, or the scene.</summary>
     static string Describe()
     {
+        if (EngineHost.HasQuit) return "the game has quit";
         var title = Object.FindObjectOfType<TitleScreenPanel>();
         if (title)
         {

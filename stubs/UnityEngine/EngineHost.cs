@@ -1,4 +1,4 @@
-// Stand-in-only entry (not Unity API): the host's part of the engine, which resets it, runs frames, registers scenes and presses keys.
+// Stand-in-only entry (not Unity API): the host's part of the engine, which resets it, runs frames until the game quits, registers scenes and presses keys.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -72,8 +72,11 @@ namespace UnityEngine
 
         public static void Run(float seconds, float dt = 1f / 60f)
         {
-            for (var end = Time.unow + seconds - 1e-6; Time.unow < end;) Frame(dt);
+            for (var end = Time.unow + seconds - 1e-6; Time.unow < end && !Application.quit;) Frame(dt);
         }
+
+        /// <summary>True once the game has called Application.Quit.</summary>
+        public static bool HasQuit => Application.quit;
 
         public static void RegisterScene(string name, Action build) { scenes[name] = build; }
 
