@@ -117,6 +117,16 @@ public class J23_HubServicesTests : GameTest
         Assert.Null(Object.FindObjectOfType<HARV>());
     }
 
+    /// <summary>The building's outline pulses and its keeper is flagged until the keeper is talked to.</summary>
+    static void LitUntilVisited(SpriteRenderer building, NPC keeper)
+    {
+        Assert.True(keeper.needAlert);
+        Assert.NotEqual(Color.clear, building.material.GetColor("_OutlineColor"));
+        Talk(keeper);
+        Assert.False(keeper.needAlert);
+        Assert.Equal(Color.clear, building.material.GetColor("_OutlineColor"));
+    }
+
     [Fact]
     public void TheBarLightsUpForANewDiscUntilItsKeeperIsVisited()
     {
@@ -134,12 +144,8 @@ public class J23_HubServicesTests : GameTest
         Press("Submit");
         Run(1f);
         Assert.Contains("Boss1", SaveGameManager.activeSlot.specialCollectables[SpecialCollectableType.Disc]);
-        Assert.True(alerts.duke.needAlert);
         Assert.False(alerts.arpa.needAlert);
-        Assert.NotEqual(Color.clear, alerts.robobar.material.GetColor("_OutlineColor"));
-        Talk(alerts.duke);
-        Assert.False(alerts.duke.needAlert);
-        Assert.Equal(Color.clear, alerts.robobar.material.GetColor("_OutlineColor"));
+        LitUntilVisited(alerts.robobar, alerts.duke);
         Assert.Equal(1, InLevel.Saved().lastDiscCountAtBar);
     }
 
@@ -153,11 +159,7 @@ public class J23_HubServicesTests : GameTest
             (alerts.hospital, alerts.doc) = (At<SpriteRenderer>(r, "Hospital", 0), Npc<NPC>(r, "Doc", 3));
         }, s => { Has(s, SpecialCollectableType.Blueprint, 3); s.lastBlueprintCountAtHospital = 2; });
         Run(1f);
-        Assert.True(alerts.doc.needAlert);
-        Assert.NotEqual(Color.clear, alerts.hospital.material.GetColor("_OutlineColor"));
-        Talk(alerts.doc);
-        Assert.False(alerts.doc.needAlert);
-        Assert.Equal(Color.clear, alerts.hospital.material.GetColor("_OutlineColor"));
+        LitUntilVisited(alerts.hospital, alerts.doc);
         Assert.Equal(3, InLevel.Saved().lastBlueprintCountAtHospital);
     }
 
