@@ -32,7 +32,7 @@ namespace Arpanoid
         {
             // After 5 frames with nearly no vertical speed the ball is pushed downward so it
             // cannot bounce sideways forever.
-            if (_velocity.y is < .1f and > -.1f)
+            if (_velocity != Vector2.zero && _velocity.y is < .1f and > -.1f)
             {
                 _ySlow++;
                 if (_ySlow >= 5f)
@@ -136,6 +136,7 @@ namespace Arpanoid
         private IEnumerator RespawnRoutine()
         {
             transform.localPosition = Vector3.down;
+            _velocity = Vector2.zero;
             _rigidbody2D.velocity = Vector3.zero;
             var timer = 0f;
             const float interval = .08333333f;
