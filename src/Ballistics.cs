@@ -65,7 +65,7 @@ public class Ballistics {
                 s0 = 0;
                 num = 1;
             } else {
-                var u = Math.Pow(-R, 1 / 3.0);
+                var u = Math.Sign(-R) * Math.Pow(Math.Abs(R), 1 / 3.0);
                 s0 = 2 * u;
                 s1 = -u;
                 num = 2;
@@ -80,8 +80,8 @@ public class Ballistics {
             num = 3;
         } else {
             var sqrt_D = Math.Sqrt(D);
-            var u = Math.Pow(sqrt_D - R, 1 / 3.0);
-            var v = -Math.Pow(sqrt_D + R, 1 / 3.0);
+            var u = Math.Sign(sqrt_D - R) * Math.Pow(Math.Abs(sqrt_D - R), 1 / 3.0);
+            var v = -Math.Sign(sqrt_D + R) * Math.Pow(Math.Abs(sqrt_D + R), 1 / 3.0);
             s0 = u + v;
             num = 1;
         }
@@ -118,12 +118,13 @@ public class Ballistics {
         var r = -0.01171875 * A2 * A2 + 0.0625 * A2 * B - 0.25 * A * C + D;
 
         if(IsZero(r)) {
-            // With r at zero, the roots come from the cubic y³ + p·y + q.
+            // With r at zero, the roots are 0 and those of the cubic y³ + p·y + q.
             coeffs[3] = q;
             coeffs[2] = p;
             coeffs[1] = 0;
             coeffs[0] = 1;
-            num = SolveCubic(coeffs[0], coeffs[1], coeffs[2], coeffs[3], out s0, out s1, out s2);
+            num = SolveCubic(coeffs[0], coeffs[1], coeffs[2], coeffs[3], out s1, out s2, out s3) + 1;
+            s0 = 0;
         } else {
             coeffs[3] = 0.5 * r * p - 0.125 * q * q;
             coeffs[2] = -r;
@@ -160,8 +161,8 @@ public class Ballistics {
             // Roots of the second quadratic are packed after those of the first, so the outputs
             // fill from s0 with no gaps.
             if(num == 0) { num += SolveQuadric(coeffs[0], coeffs[1], coeffs[2], out s0, out s1); }
-            if(num == 1) { num += SolveQuadric(coeffs[0], coeffs[1], coeffs[2], out s1, out s2); }
-            if(num == 2) { num += SolveQuadric(coeffs[0], coeffs[1], coeffs[2], out s2, out s3); }
+            else if(num == 1) { num += SolveQuadric(coeffs[0], coeffs[1], coeffs[2], out s1, out s2); }
+            else if(num == 2) { num += SolveQuadric(coeffs[0], coeffs[1], coeffs[2], out s2, out s3); }
         }
 
         sub = 1 / 4.0 * A;
@@ -270,7 +271,7 @@ public class Ballistics {
         var times = new double[4];
         var num = SolveQuartic(B, C, D, E, F, out times[0], out times[1], out times[2], out times[3]);
 
-        Array.Sort(times);
+        Array.Sort(times, 0, num);
         // Calc Launch Angle
         var OutputVectors = new Vector3[2];
         int index = 0;
