@@ -59,6 +59,7 @@ namespace Carlaga
 		float _e3DiveTimer;
 		bool _inputWait;
 		bool _levelTransition;
+		Coroutine _levelRoutine;
 		const int _levelReward = 10;
 
 		Rewired.Player _controller;
@@ -236,7 +237,7 @@ namespace Carlaga
 			player.disableControl = false;
 			_levelTransition = false;
 			player.invincible = false;
-			StartCoroutine(StartLevel());
+			_levelRoutine = StartCoroutine(StartLevel());
 		}
 
 		IEnumerator MovePlayerToCenter()
@@ -451,11 +452,16 @@ namespace Carlaga
 			scoreNumber.SetNumber(_score);
 			title.SetActive(false);
 			level.gameObject.SetActive(true);
-			StartCoroutine(StartLevel());
+			_levelRoutine = StartCoroutine(StartLevel());
 		}
 
 		public void GameOver()
 		{
+			if (_levelRoutine != null)
+			{
+				StopCoroutine(_levelRoutine);
+				_levelRoutine = null;
+			}
 			currentLevel = 1;
 			foreach (CarlagaLaser l in _pLasers)
 			{
