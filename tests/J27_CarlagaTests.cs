@@ -46,14 +46,21 @@ public class J27_CarlagaTests : GameTest
         Assert.Equal(10000, SaveGameManager.GetInt("CarlagaHS"));
     }
 
-    [Fact]
-    public void ShotsHitOnlyTheOtherSideAndTheBigEnemyTakesTwo()
+    /// <summary>A game started with its first wave flown in.</summary>
+    static Carlaga.Carlaga FirstWaveFlownIn()
     {
         Arcade.Services();
         var c = Arcade.Play(Arcade.Carlaga);
         Run(1.1f);
         Press("Jump");
         Run(7f);
+        return c;
+    }
+
+    [Fact]
+    public void ShotsHitOnlyTheOtherSideAndTheBigEnemyTakesTwo()
+    {
+        var c = FirstWaveFlownIn();
         var big = c.GetComponentInChildren<CarlagaEnemyType3>();
         var body = c.player.GetComponent<Collider2D>();
         var shot = c.GetPlayerLaser();
@@ -77,5 +84,22 @@ public class J27_CarlagaTests : GameTest
         Fire(enemyShot, 1, c.player);
         Assert.Equal(1, c.lives);
         Assert.False(enemyShot.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ACarrierShotDownWhilePullingThePlayerInGivesControlBack()
+    {
+        var c = FirstWaveFlownIn();
+        var big = c.GetComponentInChildren<CarlagaEnemyType3>();
+        c.player.transform.position = big.transform.position + Vector3.down * 3;
+        big.StartCoroutine((System.Collections.IEnumerator)Call(big, "CapturePlayer"));
+        Run(0.5f);
+        Assert.True(c.player.disableControl);
+        big.Damage(1, DamageType.Generic);
+        big.Damage(1, DamageType.Generic);
+        Frame();
+        Assert.False(big.gameObject.activeSelf);
+        Assert.Equal((false, false), (c.player.disableControl, c.player.invincible));
+        Assert.Equal(big.transform.position.y - 3, c.player.transform.position.y, 3);
     }
 }

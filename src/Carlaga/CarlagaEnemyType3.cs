@@ -17,6 +17,8 @@ namespace Carlaga
         private int _health = 2;
         private SpriteRenderer _spriteRenderer;
         private CarlagaCapturedFighter _capturedFighter;
+        private bool _pullingIn;
+        private float _pullStartY;
 
         private void Awake()
         {
@@ -38,6 +40,18 @@ namespace Carlaga
             _health--;
             if (_health <= 0)
             {
+                if (_pullingIn)
+                {
+                    _pullingIn = false;
+                    CarlagaPlayer player = _carlaga.player;
+                    Vector3 pp = player.transform.position;
+                    pp.y = _pullStartY;
+                    player.transform.position = pp;
+                    player.transform.rotation = Quaternion.identity;
+                    tractorBeam.gameObject.SetActive(false);
+                    player.invincible = false;
+                    player.disableControl = false;
+                }
                 // The fighter is freed from ownership in either case, but only set loose if the
                 // carrier was away from the formation.
                 if (_capturedFighter)
@@ -137,6 +151,8 @@ namespace Carlaga
             // killed mid-capture.
             player.disableControl = true;
             player.invincible = true;
+            _pullingIn = true;
+            _pullStartY = player.transform.position.y;
             Vector3 target = transform.position + new Vector3(0, 0.5f);
             // x first at 8 units/s, then y at 2, spinning all the while, so the ship lines up
             // before it rises into the beam.
@@ -175,6 +191,7 @@ namespace Carlaga
             tractorBeam.gameObject.SetActive(false);
             player.invincible = false;
             player.disableControl = false;
+            _pullingIn = false;
             _capturedFighter.Spawn(_carlaga, _index);
         }
 
