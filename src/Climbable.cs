@@ -51,10 +51,10 @@ public class Climbable : MonoBehaviour
         _spriteRenderer.size = size;
 
         // Inset shrinks the collider on each side; overExtend then lengthens it upward only. With
-        // size 1x4, inset 0.25 and overExtend 0.5 the collider is 0.5x4.0 with offset y 2.0.
+        // size 1x4, inset 0.25 and overExtend 0.5 the collider is 0.5x4.0 with offset y 0.25.
         Vector2 insetSize = size - collisionInset * 2f;
         insetSize.y += overExtend;
-        boxCollider2d.offset = new Vector2(0f, insetSize.y * 0.5f);
+        boxCollider2d.offset = new Vector2(0f, overExtend * 0.5f);
         boxCollider2d.size = insetSize;
     }
 }

@@ -304,7 +304,7 @@ public static class Arcade
         return dk;
     }
 
-    /// <summary>A level: a floor, a ladder up to a ledge at y 2, the player at (0,0), scrap over the floor, a hazard and the goal.</summary>
+    /// <summary>A level: a floor, a ladder (pivot at its centre) up to a ledge at y 2, the player at (0,0), scrap over the floor, a hazard and the goal.</summary>
     static GameObject DKLevel(string name)
     {
         var level = Go(name, Prefabs);
@@ -313,7 +313,7 @@ public static class Arcade
         Go("Ledge", level.transform).AddComponent<EdgeCollider2D>().transform.localPosition = new Vector3(2, 2);
         var ladder = Go("Ladder", level.transform);
         ladder.layer = LayerMask.NameToLayer("Climbable");
-        ladder.transform.localPosition = new Vector3(1.5f, 0);
+        ladder.transform.localPosition = new Vector3(1.5f, 1);
         ladder.AddComponent<SpriteRenderer>();
         ladder.AddComponent<BoxCollider2D>().isTrigger = true;
         ladder.AddComponent<Climbable>().size = new Vector2(0.25f, 2);
