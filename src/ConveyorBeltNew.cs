@@ -70,6 +70,11 @@ public class ConveyorBeltNew : MonoBehaviour, ILevelStateObject
         _lastDireciton = direction;
         _lastSpeed = speed;
 
+        if (!_spriteRenderer)
+        {
+            _spriteRenderer = GetComponent<SpriteRenderer>();
+        }
+
         if (!_simpleAnimator)
         {
             _simpleAnimator = GetComponent<SimpleAnimator>();
