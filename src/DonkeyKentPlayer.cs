@@ -269,7 +269,7 @@ public class DonkeyKentPlayer : MonoBehaviour
         }
 
         // reached bottom of ladder
-        if (_yAxis < 0.5f && grounded && 
+        if (_climbable && _yAxis < 0.5f && grounded && 
             _controller2D.bottomLeft.y < _climbable.climbDownThreshhold)
         {
             _climbable = null;
