@@ -50,8 +50,8 @@ public class GroundPoundTrigger : MonoBehaviour, ILevelStateObject
         if (touchOnly || pp.IsGroundPounding || pp.JustPounded)
         {
             onEnter.Invoke();
-            // Disabled even when singleFire is off; only SetState can turn it back on.
-            enabled = false;
+            // Disabled only when singleFire is on.
+            if (singleFire) enabled = false;
             SetState(1, true);
         }
     }
