@@ -58,8 +58,7 @@ public class ProjectileStats {
 	/// </summary>
 	/// <param name="stats">Object to match</param>
 	public virtual void MatchOther(ProjectileStats stats) {
-		// Copies only these eight fields; animation, damageType, sin and penetration keep whatever
-		// this object already held, which for a new copy are the field defaults.
+		// Copies every field from stats.
 		this.team = stats.team;
 		this.damage = stats.damage;
 		this.speed = stats.speed;
@@ -68,5 +67,9 @@ public class ProjectileStats {
 		this.gravity = stats.gravity;
 		this.acceleration = stats.acceleration;
 		this.spawnOnHit = stats.spawnOnHit;
+		this.animation = stats.animation;
+		this.damageType = stats.damageType;
+		this.sin = stats.sin;
+		this.penetration = stats.penetration;
 	}
 }
