@@ -26,35 +26,35 @@ public class ReplaceControlText:MonoBehaviour {
 		if(input.Contains("[JUMP]")) {
 			InputAction inputAction=ReInput.mapping.GetAction("Jump");
 			ActionElementMap actionElementMap=_controller.controllers.maps.GetFirstButtonMapWithAction(controller,inputAction.id);
-			input=input.Replace("[JUMP]",actionElementMap.elementIdentifierName.ToUpperInvariant());
+			if(actionElementMap!=null) input=input.Replace("[JUMP]",actionElementMap.elementIdentifierName.ToUpperInvariant());
 		}
 		
 		if(input.Contains("[FIRE]")) {
 			InputAction inputAction=ReInput.mapping.GetAction("Fire");
 			ActionElementMap actionElementMap=_controller.controllers.maps.GetFirstButtonMapWithAction(controller,inputAction.id);
-			input=input.Replace("[FIRE]",actionElementMap.elementIdentifierName.ToUpperInvariant());
+			if(actionElementMap!=null) input=input.Replace("[FIRE]",actionElementMap.elementIdentifierName.ToUpperInvariant());
 		}
 		
 		if(input.Contains("[PAUSE]")) {
 			InputAction inputAction=ReInput.mapping.GetAction("Pause");
 			ActionElementMap actionElementMap=_controller.controllers.maps.GetFirstButtonMapWithAction(controller,inputAction.id);
-			input=input.Replace("[PAUSE]",actionElementMap.elementIdentifierName.ToUpperInvariant());
+			if(actionElementMap!=null) input=input.Replace("[PAUSE]",actionElementMap.elementIdentifierName.ToUpperInvariant());
 		} 
 		
 		if(input.Contains("[SELECT]")) {
 			InputAction inputAction=ReInput.mapping.GetAction("Select");
 			ActionElementMap actionElementMap=_controller.controllers.maps.GetFirstButtonMapWithAction(controller,inputAction.id);
-			input=input.Replace("[SELECT]",actionElementMap.elementIdentifierName.ToUpperInvariant());
+			if(actionElementMap!=null) input=input.Replace("[SELECT]",actionElementMap.elementIdentifierName.ToUpperInvariant());
 		}
 		if(input.Contains("[NEXTWEAPON]")) {
 			InputAction inputAction=ReInput.mapping.GetAction("NextWeapon");
 			ActionElementMap actionElementMap=_controller.controllers.maps.GetFirstButtonMapWithAction(controller,inputAction.id);
-			input=input.Replace("[NEXTWEAPON]",actionElementMap.elementIdentifierName.ToUpperInvariant());
+			if(actionElementMap!=null) input=input.Replace("[NEXTWEAPON]",actionElementMap.elementIdentifierName.ToUpperInvariant());
 		}
 		if(input.Contains("[PREVWEAPON]")) {
 			InputAction inputAction=ReInput.mapping.GetAction("PrevWeapon");
 			ActionElementMap actionElementMap=_controller.controllers.maps.GetFirstButtonMapWithAction(controller,inputAction.id);
-			input=input.Replace("[PREVWEAPON]",actionElementMap.elementIdentifierName.ToUpperInvariant());
+			if(actionElementMap!=null) input=input.Replace("[PREVWEAPON]",actionElementMap.elementIdentifierName.ToUpperInvariant());
 		}
 
 		return input;
