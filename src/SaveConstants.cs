@@ -196,6 +196,7 @@ public static class SaveConstants //stores all the save key names in one place t
             case "1-3R":
                 return "Level_1-Mecha1";
 
+            case "MechaKent_ChaseStart":
             case "MechaKent_ChaseEnd":
                 return levelID;
 
