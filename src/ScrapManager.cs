@@ -95,11 +95,10 @@ public class ScrapManager : MonoBehaviour
         float x = Random.Range(-_xSpread, _xSpread);
         float y = Random.Range(_yBase, _yBase + _ySpread);
 
-        // Inside a gravity zone the gravity is reversed, and the vertical launch is scaled by this
-        // manager's own up.y.
+        // Inside a gravity zone the gravity is reversed, and the vertical launch is reversed with it.
         if (flipGrav)
         {
-            y *= transform.up.y;
+            y = -y;
             rigidbody2D.gravityScale = -1f;
         }
         else
