@@ -28,6 +28,6 @@ public class ScreenFollow : MonoBehaviour
 	{
 		var p = targetCamera.WorldToScreenPoint(target.position);
 		var wp = followCamera.ScreenToWorldPoint(p);
-		transform.position = wp + _offset;
+		transform.position = wp - _offset;
 	}
 }
