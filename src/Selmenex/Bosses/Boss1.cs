@@ -368,8 +368,8 @@ namespace Selmenex.Bosses
 			while (delta > 0.125f)
 			{
 				Vector2 increment = dir * speed * Time.deltaTime;
-				if (increment.x > delta)
-					increment.x = delta;
+				if (Mathf.Abs (increment.x) > delta)
+					increment.x = dir.x * delta;
 				
 				_controller2D.Move (increment);
 
