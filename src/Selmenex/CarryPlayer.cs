@@ -14,9 +14,14 @@ namespace Selmenex
 
         private Transform _target;
 
+        private void OnEnable()
+        {
+            _lastPos = transform.position;
+        }
+
         private void Update()
         {
-            // The first frame's delta is measured from the origin because _lastPos starts at zero.
+            // The first frame's delta is measured from the position recorded when this component was enabled.
             _movementVector = transform.position - _lastPos;
             _lastPos = transform.position;
 
