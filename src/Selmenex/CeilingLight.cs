@@ -22,7 +22,8 @@ namespace Selmenex
         void Start ()
         {
             _anim = GetComponent<Animator>();
-            _sprite = GetComponent<Sprite>();
+            SpriteRenderer spriteRenderer = GetComponent<SpriteRenderer>();
+            _sprite = spriteRenderer != null ? spriteRenderer.sprite : null;
             // The light object must be the first child or Start throws.
             _light = transform.GetChild(0).gameObject;
             _anim.SetBool("On", isOn);
