@@ -76,7 +76,8 @@ namespace Selmenex.Enemies
             // The guide line is cut at the first Default or Static hit within 20 units.
             RaycastHit2D hit = Physics2D.Raycast(shootPoint.transform.position, _direction, 20f,
                 LayerMask.GetMask("Default", "Static"));
-            lineRenderer.SetPositions(new Vector3[]{shootPoint.transform.position, hit.point});
+            Vector3 end = hit.collider ? (Vector3)hit.point : shootPoint.transform.position + _direction * 20f;
+            lineRenderer.SetPositions(new Vector3[]{shootPoint.transform.position, end});
         }
 
         public void ShootWhereAimed()
