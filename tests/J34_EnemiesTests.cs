@@ -50,6 +50,28 @@ public class J34_EnemiesTests : GameTest
     }
 
     [Fact]
+    public void TwoKillingHitsInOneFrameKillTheEnemyOnce()
+    {
+        Enemy enemy = null;
+        Mechanics.Enter("1-1", l =>
+        {
+            var g = Body("Tank", l, 3, 0.7f);
+            g.AddComponent<ScrapSpawner>()._amount = 5;
+            enemy = g.AddComponent<Enemy>();
+            enemy.health = 1;
+        });
+        int deaths = 0;
+        enemy.onDeath.AddListener(() => deaths++);
+        int killed = SaveGameManager.instance.saveFileData.enemiesKilled;
+        enemy.Damage(1, DamageType.Generic);
+        enemy.Damage(1, DamageType.Generic);
+        Frame();
+        Assert.Equal(1, deaths);
+        Assert.Equal(5, Object.FindObjectsOfType<Scrap>().Count(s => s.gameObject.activeInHierarchy));
+        Assert.Equal(killed + 1, SaveGameManager.instance.saveFileData.enemiesKilled);
+    }
+
+    [Fact]
     public void DisabledEnemiesIgnoreHitsManualOnesLeaveDropsToTheirListenersAndNotesRouteByNumber()
     {
         Mechanics.Enter();

@@ -51,9 +51,9 @@ namespace Selmenex.Enemies
 
         public virtual void Damage(float amount, DamageType damageType)
         {
-            // Disabled enemies take no damage. Manually destroyed enemies that are already dead
-            // are not killed a second time.
-            if (!enabled || (manualDestruction && health <= 0f))
+            // Disabled enemies take no damage. Enemies that are already dead are not killed a
+            // second time.
+            if (!enabled || health <= 0f)
                 return;
             
             health -= amount;
