@@ -19,7 +19,7 @@ namespace Selmenex.Enemies
             // half a unit up.
             Vector3 thePosition = transform.position + Vector3.up * 0.5f;
 
-            Vector3 delta = (Player.instance.transform.position - transform.position);
+            Vector3 delta = (Player.instance.transform.position - thePosition);
             int dir = (delta.x > 0 ? 1 : -1);
 
             if (turretTransform)
