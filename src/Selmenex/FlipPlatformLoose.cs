@@ -28,10 +28,10 @@ namespace Selmenex
 
             // Find where we should be flipped towards
             float deltaRot = _lastRot - camZRot;
-            // When the camera did not move (delta 0), Mathf.Sign returns 1, so the platform is
-            // driven back to upright.
-            if (Mathf.Sign(deltaRot) > 0 && transform.rotation != Quaternion.identity ||
-                Mathf.Sign(deltaRot) < 0 && transform.rotation != flipped)
+            // When the camera did not move (delta 0), the platform keeps its current
+            // orientation.
+            if (deltaRot > 0 && transform.rotation != Quaternion.identity ||
+                deltaRot < 0 && transform.rotation != flipped)
             {
                 StartCoroutine(Flip());
             }
