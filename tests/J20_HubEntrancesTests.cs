@@ -51,6 +51,18 @@ public class J20_HubEntrancesTests : GameTest
         Assert.Equal(HubManager.instance.chapterReturnPoints[0].transform.position.x, Player.instance.transform.position.x);
     }
 
+    [Fact]
+    public void ADoorWithNoExitPointsStillTakesThePlayerToItsLevel()
+    {
+        var door = EnterHub(5);
+        door.exitPoints = new Transform[0];
+        Player.instance.transform.position = new Vector3(1.5f, 0, 0);
+        Hub.Stay(door, 2);
+        Hub.Press(door, "Interact");
+        Run(3.5f);
+        Assert.Equal("Level_1-2", SceneManager.GetActiveScene().name);
+    }
+
     [Theory]
     [InlineData("2-3", false, "Return2", false, "Facility_Interior")]
     [InlineData("Offices_1", false, "DumpChute", false, "Facility_Interior")]

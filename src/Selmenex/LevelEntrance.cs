@@ -616,9 +616,11 @@ namespace Selmenex
 
 
 
-            // Reads the last exit point before the Length check below, so exitPoints must not be
-            // empty here.
-            player.SetFacing(exitPoints[exitPoints.Length - 1].position.x > player.transform.position.x);
+            // Faces the last exit point when there is one.
+            if (exitPoints.Length != 0)
+            {
+                player.SetFacing(exitPoints[exitPoints.Length - 1].position.x > player.transform.position.x);
+            }
 
             playerAnimator.SetBool("OnGround", false);
 
