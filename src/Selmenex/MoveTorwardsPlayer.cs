@@ -61,9 +61,9 @@ namespace Selmenex
                 // negative, that cap is the absolute value.
                 _velocity += (direction * speed * Time.deltaTime);
 
-                if(_velocity.magnitude > speed)
+                if(_velocity.magnitude > Mathf.Abs(speed))
                 {
-                    _velocity = _velocity.normalized * speed;
+                    _velocity = _velocity.normalized * Mathf.Abs(speed);
                 }
 
                 velocity = _velocity * Time.deltaTime;
