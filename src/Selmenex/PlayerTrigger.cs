@@ -66,7 +66,7 @@ namespace Selmenex
             if (_absenceCounter > 0)
             {
                 _absenceCounter--;
-                if (_absenceCounter == 0)
+                if (_absenceCounter == 0 && playerIsPresent)
                 {
                     ReleasePlayer();
                 }
@@ -85,8 +85,8 @@ namespace Selmenex
                 active = null;
             }
 
-            // Runs even when the player wasn't present, for example after OnTriggerExit2D has
-            // already released.
+            // Runs even when the player wasn't present, for example when an Interactable leaves
+            // its zone.
             Player.instance.ExitTrigger(this);
         }
     }
