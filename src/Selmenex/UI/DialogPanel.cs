@@ -430,11 +430,11 @@ namespace Selmenex.UI
             bool hasEnd = input.Contains('>');
             bool isEndFirst = hasEnd && !hasStart || hasStart && hasEnd && input.IndexOf('>') < input.IndexOf('<');
             // After splitting on '<' and '>', tag contents and plain text alternate, and this flag
-            // says which one comes first. Empty pieces are dropped, so two tags in a row can upset
-            // this alternation.
-            bool isStartFirst = input.StartsWith('<') || isEndFirst;
+            // says which one comes first. Empty pieces are kept, so two tags in a row keep this
+            // alternation.
+            bool isStartFirst = isEndFirst;
             
-            string[] split = input.ToUpper().Split(new [] { '<', '>' }).Where(s => !string.IsNullOrEmpty(s)).ToArray();
+            string[] split = input.ToUpper().Split(new [] { '<', '>' });
 
             int colorTags = 0;
             int sizeTags = 0;
@@ -521,9 +521,9 @@ namespace Selmenex.UI
             bool hasStart = input.Contains('<');
             bool hasEnd = input.Contains('>');
             bool isEndFirst = hasEnd && !hasStart || hasStart && hasEnd && input.IndexOf('>') < input.IndexOf('<');
-            bool isStartFirst = input.StartsWith('<') || isEndFirst;
+            bool isStartFirst = isEndFirst;
             
-            string[] split = input.Split(new [] { '<', '>' }).Where(s => !string.IsNullOrEmpty(s)).ToArray();
+            string[] split = input.Split(new [] { '<', '>' });
             
             for (int i = 0; i < split.Length; i++)
             {
