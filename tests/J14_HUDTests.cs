@@ -49,6 +49,17 @@ public class J14_HUDTests : GameTest
     }
 
     [Fact]
+    public void AHintThatOpensWithAControlShowsThatControlAndTheRestAfterIt()
+    {
+        InLevel.Start("1-1");
+        var tutorial = Part<TutorialText>("_tutorialText");
+        Hud.ShowTutorial("<Jump> to climb");
+        Assert.Equal("Jump", Get<SetImageForControl>(tutorial, "_button").control);
+        Assert.False(Get<Text>(tutorial, "_prefixText").gameObject.activeSelf);
+        Assert.Equal("to climb", Get<Text>(tutorial, "_suffixText").text);
+    }
+
+    [Fact]
     public void HeartsHoldFourPointsEachAndHealthIsClampedToTheBar()
     {
         InLevel.Start("1-1", slot: s => s.healthModulesInstalled = 1);

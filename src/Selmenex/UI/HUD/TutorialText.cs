@@ -45,14 +45,14 @@ namespace Selmenex.UI.HUD
 			{
 				string[] split = text.Split('<', '>');
 
-				// With a leading bracket the split starts with an empty item, so the control name
-				// sits at odd places instead of even.
+				// With a leading bracket the split starts with an empty item, so there is no prefix;
+				// the control name always sits at odd places.
 				int buttonIndex = text.StartsWith("<") ? 1 : 0;
 				for(int i = 0; i < split.Length; i++)
 				{
 					// Every item on the control side is assigned, so with more than one control
 					// the last one wins.
-					if(i % 2 != buttonIndex)
+					if(i % 2 == 1)
 					{
 						_button.control = split[i];
 					}
