@@ -57,6 +57,18 @@ public class J18_FinishLevelTests : GameTest
     }
 
     [Fact]
+    public void TheResultsNameTheSubmitActionWhileNoControllerHasBeenUsed()
+    {
+        InLevel.Start("1-2", scene: "Level_1-2");
+        Pad.controllers.ClearAllControllers();
+        LevelController.instance.LevelComplete();
+        Run(3.5f);
+        var stats = UIManager.instance.levelStats;
+        Assert.True(stats.Showing);
+        Assert.Equal("press SUBMIT to continue", stats.continueText.text);
+    }
+
+    [Fact]
     public void TooFewChipsFlashTheCounterAndASeamlessFinishShowsNoResults()
     {
         WinPlatform win = null, high = null;

@@ -160,7 +160,11 @@ namespace Selmenex.UI
         {
             Controller con = _controller.controllers.GetLastActiveController();
             InputAction act = ReInput.mapping.GetAction("Submit");
-            ActionElementMap sBind = _controller.controllers.maps.GetFirstButtonMapWithAction(con, act.id, false);
+            ActionElementMap sBind = con != null ? _controller.controllers.maps.GetFirstButtonMapWithAction(con, act.id, false) : null;
+            if (sBind == null)
+            {
+                return act.name.ToUpperInvariant();
+            }
 
             // Shows the name of the first Submit binding on the controller used last, upper-cased,
             // for example "A" or "ENTER".
