@@ -66,6 +66,7 @@ namespace Selmenex.UI
 
         public void Show()
         {
+            StopAllCoroutines();
             _autoDismiss = false;
             if (!isShowing())
             {
