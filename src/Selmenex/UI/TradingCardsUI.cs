@@ -135,6 +135,7 @@ namespace Selmenex.UI
         {
             Player.instance.DisableInput();
             gameObject.SetActive(true);
+            UpdateRealPageValues();
         }
 
         public void Hide()
