@@ -102,6 +102,7 @@ public class ShootTrigger : LevelStateObject, IDamageable
 
         if (_active)
         {
+            onCoolDown = false;
             if (_spriteRenderer && activeSprite)
             {
                 _spriteRenderer.sprite = activeSprite;
@@ -114,8 +115,7 @@ public class ShootTrigger : LevelStateObject, IDamageable
                 _spriteRenderer.sprite = inactiveSprite;
             }
 
-            // Stays blocked until a later cooldown clears the flag. Reactivating through this
-            // method does not clear it.
+            // Stays blocked until the trigger is reactivated through this method.
             onCoolDown = true;
         }
     }

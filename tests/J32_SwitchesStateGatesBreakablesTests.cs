@@ -85,7 +85,7 @@ public class J32_SwitchesStateGatesBreakablesTests : GameTest
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
-    public void ShotSwitchFiresOnceThenCoolsDownOrTurnsOffForGood(bool singleUse)
+    public void ShotSwitchFiresOnceThenCoolsDownOrTurnsOffUntilSwitchedBackOn(bool singleUse)
     {
         ShootTrigger target = null;
         Mechanics.Enter("1-3", l =>
@@ -120,6 +120,11 @@ public class J32_SwitchesStateGatesBreakablesTests : GameTest
         Shoot();
         Assert.Equal(singleUse ? 1 : 2, fired);
         Assert.Equal(singleUse ? -1 : 1, LevelController.instance.currentLevel.state.objectStates.GetValueOrDefault(target.id, 1));
+        Run(2.1f);
+        target.SetActive(false);
+        target.SetActive(true);
+        Shoot();
+        Assert.Equal(singleUse ? 2 : 3, fired);
     }
 
     [Fact]
