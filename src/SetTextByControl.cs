@@ -37,8 +37,8 @@ public class SetTextByControl : MonoBehaviour
 
         int actionId = ReInput.mapping.GetActionId(actionName);
         var activeElementMap = _controller.controllers.maps.GetFirstElementMapWithAction(lastActiveController, actionId, false);
-        // Throws if the action has no mapping on that controller.
-        _text.text = activeElementMap.elementIdentifierName;
+        // The text stays as it is while the action has no mapping on that controller.
+        if (activeElementMap != null) _text.text = activeElementMap.elementIdentifierName;
     }
     #endregion
 }

@@ -23,7 +23,7 @@ namespace Selmenex.UI.HUD
 			}
 			InputAction action = ReInput.mapping.GetAction(control);
 			ActionElementMap map = player.controllers.maps.GetFirstButtonMapWithAction(controller, action.id);
-			GetComponent<Image>().sprite = Resources.Load<Sprite>("Sprites/Controls/" + map.elementIdentifierName);
+			if(map != null) GetComponent<Image>().sprite = Resources.Load<Sprite>("Sprites/Controls/" + map.elementIdentifierName);
 		}
 	}
 }
