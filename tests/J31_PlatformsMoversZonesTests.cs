@@ -77,6 +77,26 @@ public class J31_PlatformsMoversZonesTests : GameTest
         Assert.Equal(1f, box.gravityScale);
     }
 
+    [Fact]
+    public void TheLevelWrapsThePlayerOverItsTopAndBottomAndKeepsItThere()
+    {
+        var player = Mechanics.Enter();
+        var wrapper = Inactive("Wrapper").AddComponent<LevelWrapper>();
+        wrapper.level = Obj("Level").transform;
+        wrapper.camera = TargetCamera.instance;
+        wrapper.player = player.transform;
+        wrapper.cloneCamera = Obj("CloneCamera").transform;
+        wrapper.renderTexture = Obj("RenderTexture").transform;
+        wrapper.wrappingTransforms = Obj("Wrapping").transform;
+        wrapper.gameObject.SetActive(true);
+        player.transform.position = new Vector3(0, 4.5f);
+        Frame(2);
+        Assert.Equal(-3f, player.transform.position.y, 3);
+        player.transform.position = new Vector3(0, -3.5f);
+        Frame(2);
+        Assert.Equal(4f, player.transform.position.y, 3);
+    }
+
     [Theory]
     [InlineData(12f, 1.1f, false, 18f)]
     [InlineData(4f, 1.1f, false, 8.5f)]
