@@ -80,7 +80,7 @@ namespace Selmenex
             _enemy = GetComponent<Enemy>();
             // Without an Enemy the death listener is never added and _maxHealth stays 0, yet
             // Update still reads _enemy.health every frame.
-            if ((bool)_enemy) 
+            if (_enemy) 
             {
                 _enemy.onDeath.AddListener(new UnityAction(OnDeath));
                 _maxHealth = _enemy.health;

@@ -184,7 +184,7 @@ namespace Selmenex
 
 			if (record)
 			{
-				if ((bool)LevelController.instance)
+				if (LevelController.instance)
 				{
 					Debug.Log(name + " recording state: " + _state.ToString());
 					LevelController.instance.RecordStateObject(this);

@@ -48,7 +48,7 @@ namespace Selmenex
 
 		private void Start()
 		{
-			if (!(bool)playerTrigger)
+			if (!playerTrigger)
 			{
 				playerTrigger = GetComponent<PlayerTrigger>();
 				if (!playerTrigger)
@@ -77,7 +77,7 @@ namespace Selmenex
 
 		private void OnPlayerEnter()
 		{
-			if (Time.timeScale != 0f && (bool)speechBubble && requireInput)
+			if (Time.timeScale != 0f && speechBubble && requireInput)
 			{
 				speechBubble.Show();
 			}
@@ -89,7 +89,7 @@ namespace Selmenex
 
 		private void OnPlayerExit()
 		{
-			if ((bool)speechBubble && requireInput)
+			if (speechBubble && requireInput)
 			{
 				speechBubble.Hide();
 			}
@@ -101,7 +101,7 @@ namespace Selmenex
 			{
 				onEnter.Invoke();
 			}
-			if ((bool)speechBubble && requireInput)
+			if (speechBubble && requireInput)
 			{
 				speechBubble.Hide();
 			}
@@ -113,7 +113,7 @@ namespace Selmenex
 				{
 					MusicManager.FadeToTrack(musicOnEnter);
 				}
-				else if ((bool)target && target.musicOnEnter != MusicTrack.None)
+				else if (target && target.musicOnEnter != MusicTrack.None)
 				{
 					MusicManager.PlayPrevious();
 				}
@@ -127,7 +127,7 @@ namespace Selmenex
 				UIManager.ShowHUD(show: false, force: true);
 			}
 			Player.instance.DisableInput();
-			if ((bool)LevelController.instance)
+			if (LevelController.instance)
 			{
 				LevelController.instance.paused = true;
 			}
@@ -183,7 +183,7 @@ namespace Selmenex
 			}
 			// onExit and the HUD visibility come from the target door, not this one, since the
 			// player leaves through it.
-			if ((bool)target && target.onExit != null)
+			if (target && target.onExit != null)
 			{
 				target.onExit.Invoke();
 				if (LevelController.instance.currentLevel.isHub)

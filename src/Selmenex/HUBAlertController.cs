@@ -36,23 +36,23 @@ namespace Selmenex
 			SaveSlotData activeSlot = global::SaveGameManager.activeSlot;
 			if (activeSlot != null)
 			{
-				if ((bool)doc)
+				if (doc)
 				{
 					doc.onInteract.AddListener(TrackHealthCount);
 				}
-				if ((bool)arpa)
+				if (arpa)
 				{
 					arpa.onInteract.AddListener(TrackArcadeCount);
 				}
-				if ((bool)duke)
+				if (duke)
 				{
 					duke.onInteract.AddListener(TrackDiscCount);
 				}
-				if ((bool)sarge)
+				if (sarge)
 				{
 					sarge.onInteract.AddListener(TrackMedalCount);
 				}
-				if ((bool)doug)
+				if (doug)
 				{
 					doug.onInteract.AddListener(TrackCardCount);
 				}
@@ -103,7 +103,7 @@ namespace Selmenex
 					}
 				}
 				// Runs after all disc checks so the achievement sees every disc granted above.
-				if ((bool)AchievementManager.instance)
+				if (AchievementManager.instance)
 				{
 					AchievementManager.instance.CheckForCollectibleAchievements(SpecialCollectableType.Disc);
 				}
@@ -115,7 +115,7 @@ namespace Selmenex
 			SaveSlotData activeSlot = global::SaveGameManager.activeSlot;
 			if (activeSlot != null)
 			{
-				if ((bool)hospital)
+				if (hospital)
 				{
 					int blueprintsAvailable = activeSlot.blueprintsAvailable;
 					if (activeSlot.healthModulesAvailable > 0 || (blueprintsAvailable > 0 && blueprintsAvailable > activeSlot.lastBlueprintCountAtHospital))
@@ -135,7 +135,7 @@ namespace Selmenex
 						hospital.material.SetColor("_OutlineColor", Color.clear);
 					}
 				}
-				if ((bool)armory)
+				if (armory)
 				{
 					int medalsAvailable = activeSlot.medalsAvailable;
 					if (medalsAvailable > 0 && medalsAvailable > activeSlot.lastMedalCountAtArmory)
@@ -151,7 +151,7 @@ namespace Selmenex
 						armory.material.SetColor("_OutlineColor", Color.clear);
 					}
 				}
-				if ((bool)robobar)
+				if (robobar)
 				{
 					int discsCount = activeSlot.discsCount;
 					int arcadeModuleCount = activeSlot.arcadeModuleCount;
@@ -172,7 +172,7 @@ namespace Selmenex
 						robobar.material.SetColor("_OutlineColor", Color.clear);
 					}
 				}
-				if ((bool)doug && activeSlot.lastCardCountAtDougs != activeSlot.cardCount)
+				if (doug && activeSlot.lastCardCountAtDougs != activeSlot.cardCount)
 				{
 					doug.needAlert = true;
 				}
@@ -189,7 +189,7 @@ namespace Selmenex
 				SaveGameManager.activeSlot.lastCardCountAtDougs = SaveGameManager.activeSlot.cardCount;
 				SaveGameManager.instance.Save(skipScreenShot: false);
 			}
-			if ((bool)doug)
+			if (doug)
 			{
 				doug.needAlert = false;
 			}
@@ -202,7 +202,7 @@ namespace Selmenex
 				SaveGameManager.activeSlot.lastBlueprintCountAtHospital = SaveGameManager.activeSlot.blueprintsAvailable;
 				SaveGameManager.instance.Save(skipScreenShot: false);
 			}
-			if ((bool)doc)
+			if (doc)
 			{
 				doc.needAlert = false;
 			}
@@ -215,7 +215,7 @@ namespace Selmenex
 				SaveGameManager.activeSlot.lastDiscCountAtBar = SaveGameManager.activeSlot.discsCount;
 				SaveGameManager.instance.Save(skipScreenShot: false);
 			}
-			if ((bool)duke)
+			if (duke)
 			{
 				duke.needAlert = false;
 			}
@@ -228,7 +228,7 @@ namespace Selmenex
 				SaveGameManager.activeSlot.lastArcadeCountAtBar = SaveGameManager.activeSlot.arcadeModuleCount;
 				SaveGameManager.instance.Save(skipScreenShot: false);
 			}
-			if ((bool)arpa)
+			if (arpa)
 			{
 				arpa.needAlert = false;
 			}
@@ -241,7 +241,7 @@ namespace Selmenex
 				SaveGameManager.activeSlot.lastMedalCountAtArmory = SaveGameManager.activeSlot.medalsAvailable;
 				SaveGameManager.instance.Save(skipScreenShot: false);
 			}
-			if ((bool)sarge)
+			if (sarge)
 			{
 				sarge.needAlert = false;
 			}
@@ -253,23 +253,23 @@ namespace Selmenex
 		/// </summary>
 		private void OnDestroy()
 		{
-			if ((bool)doc)
+			if (doc)
 			{
 				doc.onInteract.RemoveListener(TrackHealthCount);
 			}
-			if ((bool)arpa)
+			if (arpa)
 			{
 				arpa.onInteract.RemoveListener(TrackArcadeCount);
 			}
-			if ((bool)duke)
+			if (duke)
 			{
 				duke.onInteract.RemoveListener(TrackDiscCount);
 			}
-			if ((bool)sarge)
+			if (sarge)
 			{
 				sarge.onInteract.RemoveListener(TrackMedalCount);
 			}
-			if ((bool)doug)
+			if (doug)
 			{
 				doug.onInteract.RemoveListener(TrackCardCount);
 			}

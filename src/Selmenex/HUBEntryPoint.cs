@@ -18,7 +18,7 @@ namespace Selmenex
 			Player.instance.transform.position = base.transform.position;
 			Player.instance.EnableInput();
 			Player.instance.EnablePhysics();
-			if ((bool)entranceBounds)
+			if (entranceBounds)
 			{
 				TargetCamera.instance.SetCameraBounds(entranceBounds.bounds);
 			}

@@ -19,7 +19,7 @@ namespace Selmenex
 		private void Start()
 		{
 			Sign component = GetComponent<Sign>();
-			if ((bool)component)
+			if (component)
 			{
 				component.messages[component.messages.Length - 1].onDismiss.AddListener(CheckForCollect);
 			}
@@ -75,7 +75,7 @@ namespace Selmenex
 
 		private void SaveCollected()
 		{
-			if ((bool)LevelController.instance)
+			if (LevelController.instance)
 			{
 				LevelController.instance.currentState.specialCollectables[type] = saveID;
 			}
@@ -91,7 +91,7 @@ namespace Selmenex
 					activeSlot.specialCollectables[type].Add(saveID);
 				}
 			}
-			if ((bool)AchievementManager.instance)
+			if (AchievementManager.instance)
 			{
 				AchievementManager.instance.CheckForCollectibleAchievements(type);
 			}

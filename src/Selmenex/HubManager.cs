@@ -11,7 +11,7 @@ namespace Selmenex
 
 		private void Awake()
 		{
-			if ((bool)instance && instance != this)
+			if (instance && instance != this)
 			{
 				 Destroy(base.gameObject);
 			}
@@ -81,7 +81,7 @@ namespace Selmenex
 
 		public static void UpdateAllNPCPositions()
 		{
-			if ((bool)instance)
+			if (instance)
 			{
 				DialogueSwitcher[] array = Object.FindObjectsOfType<DialogueSwitcher>();
 				foreach (DialogueSwitcher dialogueSwitcher in array)

@@ -22,7 +22,7 @@ namespace Selmenex
 			get
 			{
 				// False when Awake has not run or no PlayerTrigger exists.
-				if ((bool)_interactionZone)
+				if (_interactionZone)
 				{
 					return _interactionZone.playerIsPresent;
 				}

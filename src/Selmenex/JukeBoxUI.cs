@@ -283,7 +283,7 @@ namespace Selmenex
 			SetNumber(1);
 			SetSongs();
 			SyncDiscs();
-			if ((bool)duke)
+			if (duke)
 			{
 				duke.enabled = false;
 			}
@@ -302,11 +302,11 @@ namespace Selmenex
 
 		public void ExitJukeBox()
 		{
-			if ((bool)duke)
+			if (duke)
 			{
 				duke.enabled = true;
 			}
-			if ((bool)Player.instance)
+			if (Player.instance)
 			{
 				Player.instance.EnableInput();
 			}
@@ -320,7 +320,7 @@ namespace Selmenex
 			StopAllCoroutines();
 			string text = _currentLetter + _currentNumber;
 			// "D5" is not a song; it closes the jukebox and starts the speakeasy sequence.
-			if (text == "D5" && (bool)duke)
+			if (text == "D5" && duke)
 			{
 				ExitJukeBox();
 				speakEasySequence.TryStartSequence();

@@ -54,7 +54,7 @@ namespace Selmenex
 
 		public void SpawnSelmenex()
 		{
-			if ((bool)_loop)
+			if (_loop)
 			{
 				_loop.Stop();
 			}

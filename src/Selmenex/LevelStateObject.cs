@@ -58,7 +58,7 @@ namespace Selmenex
 			_state = state;
 			// Any state but 1, including 0, counts as inactive.
 			m_SetActive(_state == 1);
-			if (record && (bool)LevelController.instance)
+			if (record && LevelController.instance)
 			{
 				LevelController.instance.RecordStateObject(this);
 			}
