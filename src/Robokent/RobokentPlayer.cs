@@ -140,17 +140,17 @@ namespace Robokent
             if (horizontal != 0f || vertical != 0f)
             {
                 Vector2 normalized = new Vector2(horizontal, vertical).normalized;
-                float num = Vector2.SignedAngle(Vector3.right, normalized);
+                float angle = Vector2.SignedAngle(Vector3.right, normalized);
             
-                if (num < 0f)
+                if (angle < 0f)
                 {
-                    num = 360f + num;
+                    angle = 360f + angle;
                 }
 
                 // Splits the circle into eight 45° sectors centred on each direction. For example,
                 // 90° gives 2.5, which becomes sector 2.
-                double num2 = ((double) num + 22.5) / 360.0;
-                n = (int) (8.0 * num2);
+                double turn = (angle + 22.5) / 360.0;
+                n = (int) (8.0 * turn);
 
                 // Angles from 337.5° to 360° reach 8 and wrap back to the right-facing sector 0.
                 if (n == 8)
@@ -178,15 +178,15 @@ namespace Robokent
             if (horizontal != 0f || vertical != 0f)
             {
                 Vector2 normalized = new Vector2(horizontal, vertical).normalized;
-                float num = Vector2.SignedAngle(Vector3.right, normalized);
+                float angle = Vector2.SignedAngle(Vector3.right, normalized);
             
-                if (num < 0f)
+                if (angle < 0f)
                 {
-                    num = 360f + num;
+                    angle = 360f + angle;
                 }
 
-                double num2 = ((double) num + 22.5) / 360.0;
-                n = (int) (8.0 * num2);
+                double turn = (angle + 22.5) / 360.0;
+                n = (int) (8.0 * turn);
 
                 if (n == 8)
                 {

@@ -184,25 +184,25 @@ namespace Selmenex
                     }
                 case ConditionalType.Int:
                 case ConditionalType.Float:
-                    float num;
+                    float saved;
                     switch (key)
                     {
                         case "ArcadeCollected":
-                            num = SaveGameManager.activeSlot.arcadeModuleCount;
+                            saved = SaveGameManager.activeSlot.arcadeModuleCount;
                             break;
                         case "Player.HealthModulesCollected":
-                            num = SaveGameManager.activeSlot.healthModulesAvailable;
+                            saved = SaveGameManager.activeSlot.healthModulesAvailable;
                             break;
                         case "Player.MedalsCollected":
-                            num = SaveGameManager.activeSlot.medalsAvailable;
+                            saved = SaveGameManager.activeSlot.medalsAvailable;
                             break;
                         case "ChipsCollected":
-                            num = SaveGameManager.activeSlot.totalChipsCollect;
+                            saved = SaveGameManager.activeSlot.totalChipsCollect;
                             break;
                         default:
                             // Int keys are read with GetInt and widened to float, so one
                             // comparison path serves both types.
-                            num = type == ConditionalType.Float ? SaveGameManager.GetFloat(key) : SaveGameManager.GetInt(key);
+                            saved = type == ConditionalType.Float ? SaveGameManager.GetFloat(key) : SaveGameManager.GetInt(key);
                             break;
                     }
                     switch (numericalComparison)
@@ -210,13 +210,13 @@ namespace Selmenex
                         case NumericalComparison.EqualTo:
                             // Exact float equality; for Float keys, values that only differ by
                             // rounding will not match.
-                            return num == value;
+                            return saved == value;
                         case NumericalComparison.NotEqualTo:
-                            return num != value;
+                            return saved != value;
                         case NumericalComparison.LessThan:
-                            return num < value;
+                            return saved < value;
                         case NumericalComparison.GreaterThan:
-                            return num > value;
+                            return saved > value;
                         default:
                             return false;
                     }

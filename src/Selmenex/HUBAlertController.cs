@@ -122,8 +122,8 @@ namespace Selmenex
 					{
 						// Outline alpha pulses between 0 and 1 with a period of 1/freq seconds: at
 						// freq 0.5 that is a 2 second cycle.
-						float num = 0.5f * (1f + Mathf.Sin(Time.time * 2f * (float)Math.PI * freq));
-						hospital.material.SetColor("_OutlineColor", Color.Lerp(Color.green, Color.clear, num));
+						float pulse = 0.5f * (1f + Mathf.Sin(Time.time * 2f * (float)Math.PI * freq));
+						hospital.material.SetColor("_OutlineColor", Color.Lerp(Color.green, Color.clear, pulse));
 						_hospitalFlash = true;
 						// Only sets alerts; clearing them is left to the Track methods when the
 						// NPC is talked to.
@@ -140,8 +140,8 @@ namespace Selmenex
 					int medalsAvailable = activeSlot.medalsAvailable;
 					if (medalsAvailable > 0 && medalsAvailable > activeSlot.lastMedalCountAtArmory)
 					{
-						float num2 = 0.5f * (1f + Mathf.Sin(Time.time * 2f * (float)Math.PI * freq));
-						armory.material.SetColor("_OutlineColor", Color.Lerp(Color.green, Color.clear, num2));
+						float pulse = 0.5f * (1f + Mathf.Sin(Time.time * 2f * (float)Math.PI * freq));
+						armory.material.SetColor("_OutlineColor", Color.Lerp(Color.green, Color.clear, pulse));
 						sarge.needAlert = true;
 						_armoryFlash = true;
 					}
@@ -155,16 +155,16 @@ namespace Selmenex
 				{
 					int discsCount = activeSlot.discsCount;
 					int arcadeModuleCount = activeSlot.arcadeModuleCount;
-					bool flag = discsCount > 0 && discsCount > activeSlot.lastDiscCountAtBar;
-					bool flag2 = arcadeModuleCount > 0 && arcadeModuleCount > activeSlot.lastArcadeCountAtBar;
-					if (flag || flag2)
+					bool newDisc = discsCount > 0 && discsCount > activeSlot.lastDiscCountAtBar;
+					bool newArcade = arcadeModuleCount > 0 && arcadeModuleCount > activeSlot.lastArcadeCountAtBar;
+					if (newDisc || newArcade)
 					{
-						float num3 = 0.5f * (1f + Mathf.Sin(Time.time * 2f * (float)Math.PI * freq));
-						robobar.material.SetColor("_OutlineColor", Color.Lerp(Color.green, Color.clear, num3));
+						float pulse = 0.5f * (1f + Mathf.Sin(Time.time * 2f * (float)Math.PI * freq));
+						robobar.material.SetColor("_OutlineColor", Color.Lerp(Color.green, Color.clear, pulse));
 						_robobarFlash = true;
 						// Each bar NPC gets its own flag, so only the one with news is alerted.
-						arpa.needAlert = flag2;
-						duke.needAlert = flag;
+						arpa.needAlert = newArcade;
+						duke.needAlert = newDisc;
 					}
 					else if (_robobarFlash)
 					{

@@ -76,17 +76,17 @@ namespace Selmenex
 			base.transform.rotation = ((Mathf.Sign(normalized.x) > 0f) ? Quaternion.identity : Constants.flippedFacing);
 			yield return new WaitForSeconds(0.16666667f);
 			Boss1Tool boss1Tool = Object.Instantiate(hammer, throwPoint.position, Quaternion.identity, base.transform.parent);
-			int num = 9;
+			int throwSpeed = 9;
 			Vector3 velocity;
 			// Falls back to a flat throw at the same speed of 9 toward the player when no arc at
 			// that speed can reach the target.
-			if (Ballistics.SolveBallisticArc(throwPoint.position, num, playerPos, boss1Tool.gravity, out var output, out var _) > 0)
+			if (Ballistics.SolveBallisticArc(throwPoint.position, throwSpeed, playerPos, boss1Tool.gravity, out var output, out var _) > 0)
 			{
 				velocity = output;
 			}
 			else
 			{
-				velocity = Vector3.right * Mathf.Sign(normalized.x) * (float)num;
+				velocity = Vector3.right * Mathf.Sign(normalized.x) * throwSpeed;
 			}
 			boss1Tool.SetVelocity(velocity);
 		}

@@ -26,14 +26,14 @@ namespace Selmenex
 		/// </summary>
 		public ILevelEntrance GetActiveEntrance()
 		{
-			string text = LevelController.instance.mostRecentLevel;
-			if (text == "RobotArms")
+			string recentLevel = LevelController.instance.mostRecentLevel;
+			if (recentLevel == "RobotArms")
 			{
-				text = (SaveGameManager.GetBool("ReEntryFall") ? "ArmsFail" : "ArmsPass");
+				recentLevel = (SaveGameManager.GetBool("ReEntryFall") ? "ArmsFail" : "ArmsPass");
 			}
-			if (!string.IsNullOrEmpty(text))
+			if (!string.IsNullOrEmpty(recentLevel))
 			{
-				switch (text)
+				switch (recentLevel)
 				{
 				case "ArmsFail":
 					// Clears the recent level so this fall-back entry is used once.
@@ -43,33 +43,33 @@ namespace Selmenex
 					return chapterReturnPoints[5];
 				default:
 				{
-					if (text.StartsWith("Office"))
+					if (recentLevel.StartsWith("Office"))
 					{
 						return dumpChute;
 					}
 					// Takes the chapter digit as the last character before the first dash: "3-2"
 					// gives chapter 3 and point index 2. A name with no digit there parses to 0
 					// and goes to the level entrance search.
-					string s = text.Split('-')[0];
+					string s = recentLevel.Split('-')[0];
 					int.TryParse(s.Substring(s.Length - 1), out var result);
 					if (result != 0)
 					{
-						int num = result - 1;
+						int chapterIndex = result - 1;
 						// Chapter numbers beyond the array give null rather than an index error.
-						if (num < 0 || num > chapterReturnPoints.Length - 1)
+						if (chapterIndex < 0 || chapterIndex > chapterReturnPoints.Length - 1)
 						{
 							return null;
 						}
-						return chapterReturnPoints[num];
+						return chapterReturnPoints[chapterIndex];
 					}
-					LevelEntrance[] array = Object.FindObjectsOfType<LevelEntrance>();
-					for (int num2 = 0; num2 < array.Length; num2++)
+					LevelEntrance[] entrances = Object.FindObjectsOfType<LevelEntrance>();
+					for (int i = 0; i < entrances.Length; i++)
 					{
-						Debug.Log("Checking " + array[num2].level + " against " + text);
-						if (array[num2].level == text)
+						Debug.Log("Checking " + entrances[i].level + " against " + recentLevel);
+						if (entrances[i].level == recentLevel)
 						{
 							LevelController.instance.mostRecentLevel = null;
-							return array[num2];
+							return entrances[i];
 						}
 					}
 					break;

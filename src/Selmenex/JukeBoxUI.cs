@@ -251,17 +251,17 @@ namespace Selmenex
 			_availableSongs.Clear();
 			_availableSongs.AddRange(defaultSongs);
 			SaveSlotData activeSlot = global::SaveGameManager.activeSlot;
-			if (activeSlot == null || !activeSlot.specialCollectables.TryGetValue(SpecialCollectableType.Disc, out var value))
+			if (activeSlot == null || !activeSlot.specialCollectables.TryGetValue(SpecialCollectableType.Disc, out var discLevels))
 			{
 				return;
 			}
-			foreach (string item in value)
+			foreach (string levelID in discLevels)
 			{
-				if (levelIDToCode.TryGetValue(item, out var value2))
+				if (levelIDToCode.TryGetValue(levelID, out var track))
 				{
 					// Reverse lookup by value; a track with no code yields a default pair with a
 					// null key and is skipped.
-					KeyValuePair<string, MusicTrack> keyValuePair = songCodes.FirstOrDefault((KeyValuePair<string, MusicTrack> kvp) => kvp.Value == value2);
+					KeyValuePair<string, MusicTrack> keyValuePair = songCodes.FirstOrDefault((KeyValuePair<string, MusicTrack> kvp) => kvp.Value == track);
 					if (!string.IsNullOrEmpty(keyValuePair.Key))
 					{
 						_availableSongs.Add(keyValuePair.Key);
@@ -445,26 +445,26 @@ namespace Selmenex
 			for (int i = 0; i < currentPageOptions.Length; i++)
 			{
 				Image image = currentPageOptions[i];
-				int num = i + 1;
-				string text = string.Empty;
+				int number = i + 1;
+				string letter = string.Empty;
 				switch (_currentPage)
 				{
 				case 0:
-					text = "A";
+					letter = "A";
 					break;
 				case 1:
-					text = "B";
+					letter = "B";
 					break;
 				case 2:
-					text = "C";
+					letter = "C";
 					break;
 				}
-				string text2 = text + num;
-				bool flag = _availableSongs.Contains(text2);
-				image.gameObject.SetActive(flag);
-				if (flag)
+				string code = letter + number;
+				bool available = _availableSongs.Contains(code);
+				image.gameObject.SetActive(available);
+				if (available)
 				{
-					image.transform.GetChild(0).GetComponent<TextMeshProUGUI>().text = text2 + "\n" + GetSongName(text2);
+					image.transform.GetChild(0).GetComponent<TextMeshProUGUI>().text = code + "\n" + GetSongName(code);
 				}
 			}
 		}
@@ -478,52 +478,52 @@ namespace Selmenex
 
 		private void SyncDiscs()
 		{
-			int num = 0;
+			int index = 0;
 			// Counts exclude the three defaults: with 24 codes and 5 unlocked beyond defaults it
 			// shows "5/21".
-			int num2 = _availableSongs.Count - defaultSongs.Count;
-			int num3 = songCodes.Count - defaultSongs.Count;
-			collectedText.text = num2 + "/" + num3 + "\nCOLLECTED";
+			int collected = _availableSongs.Count - defaultSongs.Count;
+			int total = songCodes.Count - defaultSongs.Count;
+			collectedText.text = collected + "/" + total + "\nCOLLECTED";
 			foreach (KeyValuePair<string, MusicTrack> songCode in songCodes)
 			{
 				string key = songCode.Key;
 				// Disc images are created on first need and reused after, one per song code in
 				// dictionary order.
-				if (num >= _discs.Count)
+				if (index >= _discs.Count)
 				{
 					Image image = Object.Instantiate(discTemplate, discGroup.transform);
-					image.name = "Disc (" + num + ")";
+					image.name = "Disc (" + index + ")";
 					_discs.Add(image);
 				}
-				Image image2 = _discs[num];
+				Image disc = _discs[index];
 				if (_availableSongs.Contains(key))
 				{
-					image2.sprite = collectedDisc;
+					disc.sprite = collectedDisc;
 					switch (key.First())
 					{
 					case 'A':
-						image2.material = discA;
+						disc.material = discA;
 						break;
 					case 'B':
-						image2.material = discB;
+						disc.material = discB;
 						break;
 					case 'C':
-						image2.material = discC;
+						disc.material = discC;
 						break;
 					case 'D':
-						image2.material = discD;
+						disc.material = discD;
 						break;
 					case 'E':
-						image2.material = discE;
+						disc.material = discE;
 						break;
 					}
 				}
 				else
 				{
-					image2.sprite = missingDisc;
-					image2.material = null;
+					disc.sprite = missingDisc;
+					disc.material = null;
 				}
-				num++;
+				index++;
 			}
 		}
 	}
