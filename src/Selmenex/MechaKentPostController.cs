@@ -216,8 +216,7 @@ namespace Selmenex
             selmenexAnimator.SetFloat("Vert", 1f);
             AudioManager.PlayClip(brake, 1, 1, 128);
             float timer = 0;
-            float time2 = 1.5f;
-            time = time2;
+            time = 1.5f;
             while (timer < time)
             {
                 van.position += Vector3.left * 14f * Time.deltaTime;
