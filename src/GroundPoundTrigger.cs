@@ -50,8 +50,6 @@ public class GroundPoundTrigger : MonoBehaviour, ILevelStateObject
         if (touchOnly || pp.IsGroundPounding || pp.JustPounded)
         {
             onEnter.Invoke();
-            // Disabled only when singleFire is on.
-            if (singleFire) enabled = false;
             SetState(1, true);
         }
     }
