@@ -71,13 +71,12 @@ public class KENTArm : MonoBehaviour
 
         //U = C * sqrt(L/2 * L/2 - G * G) + E
         Vector3 u = elbowVector + (cross * h);
+        elbow.transform.position = u;
 
         upperArm.transform.position = Vector3.Lerp(anchor.transform.position, elbow.transform.position, 0.5f);
         upperArm.transform.rotation = Quaternion.FromToRotation(Vector3.right, anchor.transform.position-elbow.transform.position);
 
         lowerArm.transform.position = Vector3.Lerp(elbow.transform.position, hand.transform.position, 0.5f);
         lowerArm.transform.rotation = Quaternion.FromToRotation(Vector3.right, elbow.transform.position-hand.transform.position);
-
-        elbow.transform.position = u;
     }
 }

@@ -154,6 +154,21 @@ public class J35_BossesTests : GameTest
     }
 
     [Fact]
+    public void TheFinalFormsArmFollowsItsHandWithBothHalvesMeetingAtTheElbow()
+    {
+        var arm = Obj("Arm").AddComponent<KENTArm>();
+        (arm.anchor, arm.elbow, arm.upperArm, arm.lowerArm, arm.hand) = (Obj("Anchor", arm.transform).transform, Obj("Elbow").transform,
+            Obj("UpperArm").transform, Obj("LowerArm").transform, Obj("Hand").transform);
+        arm.hand.position = new Vector3(4, 0);
+        Frame();
+        arm.hand.position = new Vector3(0, 4);
+        Frame();
+        Assert.Equal(new Vector3(Mathf.Sqrt(5), 2), arm.elbow.position);
+        Assert.Equal(arm.elbow.position / 2, arm.upperArm.position);
+        Assert.Equal((arm.elbow.position + arm.hand.position) / 2, arm.lowerArm.position);
+    }
+
+    [Fact]
     public void HerbMirrorsThePlayerThenReversesAndAfterTheFirstHitStartsShooting()
     {
         HERB herb = null;
