@@ -176,6 +176,26 @@ public class J15_DialogueTests : GameTest
     }
 
     [Fact]
+    public void AnAutomaticDialogGoesBelowOrAboveTheCameraEachTimeItShows()
+    {
+        InLevel.Start("1-1");
+        Panel.defaultDialogueStyle.position = DialogPosition.Automatic;
+        var line = Msg("Up here or down there?");
+        line.position = DialogPosition.Automatic;
+        float Shown(float cameraY)
+        {
+            TargetCamera.instance.transform.position = new Vector3(0, Player.instance.transform.position.y + cameraY, -10);
+            UIManager.ShowDialog(line);
+            var y = Panel.infoPanel.GetComponent<RectTransform>().anchorMin.y;
+            Panel.ForceHide();
+            Frame(3);
+            return y;
+        }
+        Assert.Equal((0f, 1f), (Shown(-5), Shown(5)));
+        Assert.Equal(DialogPosition.Automatic, line.position);
+    }
+
+    [Fact]
     public void AHigherPriorityZoneTakesThePlayerAndAZoneLetsGoWithoutStays()
     {
         Sign low = null, high = null, same = null;

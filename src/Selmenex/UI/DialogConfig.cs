@@ -75,5 +75,10 @@ namespace Selmenex.UI
 
         public bool allowDismissal = true;
 
+        public DialogConfig Copy()
+        {
+            return (DialogConfig)MemberwiseClone();
+        }
+
     }
 }

@@ -79,11 +79,11 @@ namespace Selmenex.UI
         /// <summary>
         /// Fields of prioritizedConfig win unless they hold their "unset" value (null or empty
         /// sounds, zero speed, zero position, null or empty text), in which case baseConfig's value
-        /// is used. The object itself is modified and returned, not copied.
+        /// is used. A copy of prioritizedConfig is returned; neither config is changed.
         /// </summary>
         private DialogConfig OverrideConfig(DialogConfig baseConfig, DialogConfig prioritizedConfig)
         {
-            DialogConfig updatedConfig = prioritizedConfig;
+            DialogConfig updatedConfig = prioritizedConfig.Copy();
             updatedConfig.speechSounds = updatedConfig.speechSounds == null || updatedConfig.speechSounds.Length == 0 ? baseConfig.speechSounds : updatedConfig.speechSounds;
             updatedConfig.typeSpeed = updatedConfig.typeSpeed == 0 ? baseConfig.typeSpeed : updatedConfig.typeSpeed;
             // Both branches yield the same value, so speechStyle always stays as prioritizedConfig
@@ -103,9 +103,8 @@ namespace Selmenex.UI
             gameObject.SetActive(true);
             HideArrow();
 
-            // Assigning the shared default and then passing it through OverrideConfig means later
-            // writes to _currentConfig, such as the typeSpeed clamp below, can land on whichever
-            // config object ended up on top.
+            // OverrideConfig returns copies, so later writes to _currentConfig, such as the
+            // typeSpeed clamp below, change neither the dialog nor a style.
             _currentConfig = defaultDialogueStyle;
             GameObject activePanel = null;
             
@@ -173,9 +172,8 @@ namespace Selmenex.UI
             }
             
             _displayText.text = "";
-            // This stores the dialog's raw position, not the resolved one, so an Automatic dialog
-            // passes Automatic on to the options panel.
-            _dialogPosition = dialog.position;
+            // The options panel goes to the same edge as the box.
+            _dialogPosition = _currentConfig.position;
             
             itemImage.sprite = dialog.itemSprite;
             // Sprite converts to bool by its null check, so the item panel only shows when a
@@ -202,7 +200,7 @@ namespace Selmenex.UI
                 MusicManager.InterruptOneShot(dialog.playOnShow);
 
             activeDialog = dialog;
-            SetText(dialog.text);
+            SetText(_currentConfig.text);
         }
 
         /// <summary>
