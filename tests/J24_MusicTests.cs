@@ -85,6 +85,24 @@ public class J24_MusicTests : GameTest
     }
 
     [Fact]
+    public void ABeatCallbackThatTurnsItsEventOffLeavesTheOthersOnTheBeat()
+    {
+        Arcade.Services();
+        int once = 0, every = 0;
+        var stopper = Scenes.Inactive("Stopper").AddComponent<MusicEvent>();
+        stopper.callbacks = new[] { new MusicCallback(() => { once++; stopper.enabled = false; }, Note.QuarterNote, new[] { 0, 1, 2, 3 }) };
+        var beats = Scenes.Inactive("Beats").AddComponent<MusicEvent>();
+        beats.callbacks = new[] { new MusicCallback(() => every++, Note.QuarterNote, new[] { 0, 1, 2, 3 }) };
+        stopper.gameObject.SetActive(true);
+        beats.gameObject.SetActive(true);
+        MusicManager.Play(MusicTrack.Jaunty);
+        while (once == 0) Frame();
+        Assert.Equal(1, every);
+        Run(1.3f);
+        Assert.Equal((1, 4), (once, every));
+    }
+
+    [Fact]
     public void FadeToTrackSilencesThePlayingTrackThenStartsTheNextAndPlayPreviousGoesBack()
     {
         Arcade.Services();
@@ -113,7 +131,7 @@ public class J24_MusicTests : GameTest
         Arcade.Stems(loopPoint: 2);
         MusicManager.Play(MusicTrack.Hub);
         Run(8.5f);
-        Assert.InRange(Sources[0].timeSamples, 2400, 2600);
+        Assert.All(Sources, s => Assert.InRange(s.timeSamples, 2400, 2600));
         MusicManager.Stop();
         MusicManager.Play(MusicTrack.Ascent);
         Assert.False(Sources[1].isPlaying);

@@ -159,7 +159,7 @@ namespace Selmenex
             int current32NoteLocation = (int)((seconds / thirty2) % 32);
 
             // A drop in sample position means the clip has looped. When a loop point is set,
-            // playback jumps forward to it, changing the seconds into samples.
+            // every playing stem jumps forward to it, changing the seconds into samples.
             if (currentSample < _lastSamples && _audioSources[0].loop)
             {
                 float loopPoint = _tracks[(int)currentTrack].loopPoint;
@@ -167,7 +167,11 @@ namespace Selmenex
                 {
                     float clipTime = _audioSources[0].clip.length;
                     float loopSamples = loopPoint / clipTime * totalSamples;
-                    _audioSources[0].timeSamples += (int)loopSamples;
+                    foreach (AudioSource source in _audioSources)
+                    {
+                        if (source.isPlaying)
+                            source.timeSamples += (int)loopSamples;
+                    }
                 }
             }
 
@@ -176,7 +180,7 @@ namespace Selmenex
                 // A new measure starts when step 0 comes around.
                 if (current32NoteLocation == 0)
                     _currentMeasure++;
-                foreach (MusicCallback m in _musicCallbacks)
+                foreach (MusicCallback m in _musicCallbacks.ToArray())
                 {
 
                     // With measureMod above 1, the callback only fires on every measureMod-th
