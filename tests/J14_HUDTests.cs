@@ -60,6 +60,25 @@ public class J14_HUDTests : GameTest
     }
 
     [Fact]
+    public void AControlLabelNamesItsBindingAndKeepsItsTextForAnActionWithNone()
+    {
+        InLevel.Start("1-1");
+        SetTextByControl Label(string action, string text)
+        {
+            var label = Obj(action);
+            label.AddComponent<Text>().text = text;
+            var control = label.AddComponent<SetTextByControl>();
+            control.actionName = action;
+            return control;
+        }
+        var (jump, move) = (Label("Jump", "?"), Label("Horizontal", "Move"));
+        using var log = new LogCapture();
+        Frame();
+        Assert.Equal(("Space", "Move"), (jump.GetComponent<Text>().text, move.GetComponent<Text>().text));
+        Assert.DoesNotContain("[Exception]", log.ToString());
+    }
+
+    [Fact]
     public void HeartsHoldFourPointsEachAndHealthIsClampedToTheBar()
     {
         InLevel.Start("1-1", slot: s => s.healthModulesInstalled = 1);
